@@ -1,0 +1,6 @@
+/// <summary>
+/// Raised once all pieces are spawned and placed.
+/// </summary>
+public class BoardReadyEvent : EventBase
+{
+}

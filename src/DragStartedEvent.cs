@@ -1,0 +1,12 @@
+/// <summary>
+/// Raised when a drag begins; carries the dragged group.
+/// </summary>
+public class DragStartedEvent : EventBase
+{
+    public readonly TileGroup TileGroup;
+
+    public DragStartedEvent(TileGroup tileGroup)
+    {
+        this.TileGroup = tileGroup;
+    }
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Raised when the game is lost.
+/// </summary>
+public class GameLostEvent : EventBase
+{
+}

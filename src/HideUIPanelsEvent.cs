@@ -1,0 +1,6 @@
+/// <summary>
+/// Asks the UI panels to hide.
+/// </summary>
+public class HideUIPanelsEvent : EventBase
+{
+}

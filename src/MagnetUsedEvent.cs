@@ -1,0 +1,6 @@
+/// <summary>
+/// Raised when a magnet is used.
+/// </summary>
+public class MagnetUsedEvent : EventBase
+{
+}

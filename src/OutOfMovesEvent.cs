@@ -1,0 +1,6 @@
+/// <summary>
+/// Raised when no moves remain.
+/// </summary>
+public class OutOfMovesEvent : EventBase
+{
+}

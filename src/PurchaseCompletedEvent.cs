@@ -1,0 +1,6 @@
+/// <summary>
+/// Raised when a purchase completes.
+/// </summary>
+public class PurchaseCompletedEvent : EventBase
+{
+}

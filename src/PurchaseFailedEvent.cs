@@ -1,0 +1,6 @@
+/// <summary>
+/// Raised when a purchase fails.
+/// </summary>
+public class PurchaseFailedEvent : EventBase
+{
+}

@@ -1,0 +1,46 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class ReviewController : PopupPanel
+{
+    [SerializeField] Button reviewButton;
+    [SerializeField] Button closeButton;
+
+    [SerializeField] int sublevelsInOneLevel = 3;
+    [SerializeField] int popupEveryLevels = 7;
+
+    string iOSRating = "YOUR_APP_STORE_ID";
+    string androidRating = "YOUR_ANDROID_PACKAGE_ID";
+
+    private void Awake()
+    {
+        reviewButton.onClick.AddListener(OnReviewButtonClick);
+        closeButton.onClick.AddListener(OnCloseButtonClick);
+
+        if (CrossSceneDataReceiver.LevelID != null && CrossSceneDataReceiver.LevelID.Equals(new LevelID(1, 3, 1)))
+        {
+            OpenPanel();
+        }
+    }
+
+    void OnReviewButtonClick()
+    {
+        string url = string.Empty;
+#if UNITY_IOS
+        url = "https://apps.apple.com/app/" + iOSRating;
+#elif UNITY_ANDROID
+        url = "market://details?id=" + androidRating;
+#endif
+        if (url == string.Empty)
+        {
+            return;
+        }
+        Application.OpenURL(url);
+        Debug.Log("Launching: " + url);
+    }
+    void OnCloseButtonClick()
+    {
+        ClosePanel();
+
+    }
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Asks the UI panels to show.
+/// </summary>
+public class ShowUIPanelsEvent : EventBase
+{
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Raised when a super magnet is used.
+/// </summary>
+public class SuperMagnetUsedEvent : EventBase
+{
+}

@@ -1,0 +1,12 @@
+/// <summary>
+/// Carries the group that moved.
+/// </summary>
+public class TileGroupMovedEvent : EventBase
+{
+    public readonly TileGroup TileGroup;
+
+    public TileGroupMovedEvent(TileGroup tileGroup)
+    {
+        this.TileGroup = tileGroup;
+    }
+}
