@@ -5,7 +5,6 @@ using Facebook.Unity;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.Networking;
-using UnityEngine.SocialPlatforms.GameCenter;
 using UnityEngine.UI;
 using Random = UnityEngine.Random;
 

@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using Facebook.Unity;
 using Valvirex.API;
-using Valvirex.API.APIServices;
 using Facebook.Unity.Example;
 
 /// <summary>

@@ -7,7 +7,7 @@ public class LevelSelectButton : MonoBehaviour {
     public Image background;
     public TextMeshProUGUI text;
     public Image star;
-    public AdvImageSpriteSwapper starBackground;
+    public ImageSpriteSwapper starBackground;
     public Image blocked;
 	public TextMeshProUGUI Ribbon;
 	public ImageSpriteSwapper RibbonSpriteSwapper;

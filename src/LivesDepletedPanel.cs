@@ -1,6 +1,5 @@
 using System;
 using Valvirex.API;
-using Valvirex.API.Users;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Events;

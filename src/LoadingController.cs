@@ -1,7 +1,6 @@
 using System.Collections;
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using Facebook.MiniJSON;
 
 /// <summary>
 /// Persistent loader. It fades out, loads the Loading scene and fades in. It then loads the

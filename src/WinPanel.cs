@@ -2,7 +2,6 @@ using System.Collections;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
-using Elrerix.Core;
 
 /// <summary>
 /// Win popup. On GameWonEvent it opens, may show the invite or the vote bubble, then moves to the

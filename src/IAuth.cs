@@ -1,0 +1,16 @@
+using UnityEngine.Events;
+using UnityEngine.Networking;
+
+/// <summary>
+/// Sign-in scheme that ServerAPI uses to authorize its requests.
+/// </summary>
+public interface IAuth
+{
+    void Init(UnityAction action);
+
+    bool CheckIfLocalUser();
+
+    string GetUserID();
+
+    void SetAuth(ref UnityWebRequest request);
+}
