@@ -32,6 +32,7 @@ namespace UnityEngine
         /// <summary>Forgets every object, coroutine and scene; the next run starts clean.</summary>
         public static void Reset(IEnumerable<(string Name, Action Build)> scenes)
         {
+            foreach (var g in objects) { g.destroyed = true; g.components.ForEach(c => c.destroyed = true); }
             objects.Clear(); coroutines.Clear(); destroyQueue.Clear(); pendingLoads.Clear();
             Scenes = scenes.ToList(); ActiveScene = null; suppress = 0; QuitRequested = false;
             FrameHooks = null; Time.frameCount = 0; Input.Reset(); SceneManager.ResetEvents();

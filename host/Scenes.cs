@@ -1,0 +1,180 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Newtonsoft.Json;
+using UnityEngine;
+using UnityEngine.Audio;
+using UnityEngine.UI;
+using static Make;
+
+/// <summary>The game's scenes in build order, each built as its scene file holds it.</summary>
+public static partial class Scenes
+{
+    public static readonly (string Name, Action Build)[] All =
+    {
+        ("Loading", Loading), ("Login", Login), ("Map", Map), ("Game", Game),
+    };
+
+    static string DataDir => Path.Combine(AppContext.BaseDirectory, "Data");
+
+    static void Loading()
+    {
+        Add<GlobalController>("GlobalController").Server = GlobalController.GameServer.DEV;
+        var loading = Add<LoadingController>("LoadingController");
+        Add<ScreenFade>("ScreenFade", loading.transform);
+        Persistent<ServerAPI>("ServerAPI");
+        var audio = Add<AudioController>("AudioController");
+        audio.GameAudioMixer = new AudioMixer { name = "GameAudioMixer" };
+        audio.MusicSource = Add<AudioSource>("MusicSource", audio.transform);
+        audio.MusicSource.clip = Clip("DefaultMusic");
+        audio.SoundSource = Add<AudioSource>("SoundSource", audio.transform);
+        Persistent<ConnectionManager>("ConnectionManager");
+        Persistent<AnalyticsController>("AnalyticsController");
+        Resources(Persistent<NoResourceLoader>("NoResourceLoader"));
+        Persistent<MonoBehaviour>("FacebookManager", Type.GetType("Facebook.Unity.Example.FacebookManager, Game"));
+        Persistent<AdManager>("AdManager");
+        Text("LoadingText", null, "Loading").gameObject.AddComponent<LoadingText>();
+    }
+
+    static T Persistent<T>(string name, Type type = null) where T : Component
+    {
+        var g = Obj(name);
+        g.AddComponent<DontDestroyOnLoad>();
+        return (T)g.AddComponent(type ?? typeof(T));
+    }
+
+    static Camera MainCamera()
+    {
+        var cam = Add<Camera>("Main Camera");
+        cam.tag = "MainCamera";
+        cam.transform.position = new Vector3(0, 0, -10);
+        return cam;
+    }
+
+    static void Login()
+    {
+        MainCamera();
+        Add<EventManager>("EventManager");
+        Add<LoginController>("LoginController").Login = Button("Login", null, "Login");
+        ConnectionPanel();
+    }
+
+    static ConnectionController ConnectionPanel()
+    {
+        var panel = Panel<ConnectionController>("ConnectionPanel");
+        Text("ConnectionText", panel.transform, "No connection");
+        panel.close = Button("ConnectionClose", panel.transform, "Close");
+        panel.back = Button("ConnectionBack", panel.transform, "Back");
+        panel.closeAnimator = panel.close.gameObject.AddComponent<Animator>();
+        panel.backAnimator = panel.back.gameObject.AddComponent<Animator>();
+        return panel;
+    }
+
+    static void Map()
+    {
+        var cam = MainCamera();
+        Add<EventManager>("EventManager");
+        var theme = Add<MapTheme>("MapTheme");
+        theme.gameObject.AddComponent<MapMover>().cam = cam;
+        Add<PointerUI>("PointerUI").gameObject.AddComponent<SpriteRenderer>().sprite = Sprite("Pointer");
+        var points = Add<PointsController>("Points");
+        points.Lives = Text("Lives", points.transform);
+        points.Gems = Text("Gems", points.transform);
+        Add<LevelSelectController>("LevelSelect");
+        ConnectionPanel();
+    }
+
+    static void Game()
+    {
+        MainCamera();
+        Add<EventManager>("EventManager");
+    }
+
+    // ---- assets ----
+
+    /// <summary>NoResourceLoader's inspector lists: map themes and the bundled puzzle sets of each locale.</summary>
+    static void Resources(NoResourceLoader loader)
+    {
+        List<CrozzleBoard> Boards(string locale, string file) =>
+            JsonConvert.DeserializeObject<List<CrozzleBoard>>(File.ReadAllText(Path.Combine(DataDir, "Valvirex", locale, file)));
+        var locales = Directory.GetDirectories(Path.Combine(DataDir, "Valvirex")).Select(Path.GetFileName).ToList();
+        Set(loader, "offlineValvirex", locales.Select(l =>
+        {
+            var data = ScriptableObject.CreateInstance<OfflineCrozzleData>();
+            data.valvirex = Boards(l, "Offline.json");
+            return new OfflinePair { Key = l, Value = data };
+        }).ToList());
+        Set(loader, "rerollValvirex", locales.Select(l =>
+        {
+            var data = ScriptableObject.CreateInstance<RerollValvirexData>();
+            data.valvirex = Boards(l, "Reroll.json");
+            return new RerollPair { Key = l, Value = data };
+        }).ToList());
+        Set(loader, "themes", Enumerable.Range(1, 2).Select(id => new ThemePair { Key = id.ToString(), Value = Theme(id) }).ToList());
+    }
+
+    static readonly Dictionary<int, GameSkin> themes = new Dictionary<int, GameSkin>();
+
+    static GameSkin Theme(int id)
+    {
+        if (themes.TryGetValue(id, out var skin) && skin.MapPrefab) return skin;
+        skin = ScriptableObject.CreateInstance<GameSkin>();
+        skin.name = "Theme" + id;
+        skin.Theme = Clip("ThemeMusic" + id);
+        skin.Tile = Sprite("Tile" + id);
+        skin.TileColor = Color.white;
+        skin.MapPrefab = MapPrefab(id);
+        return themes[id] = skin;
+    }
+
+    static GameObject redEyes;
+
+    /// <summary>A map: child 0 holds its three levels (each with a collider), then its loot box.</summary>
+    static GameObject MapPrefab(int id)
+    {
+        if (!redEyes)
+        {
+            redEyes = Runtime.Prefab("RedEyes");
+            redEyes.AddComponent<SpriteRenderer>().sprite = Sprite("RedEyes");
+        }
+        var map = Runtime.Prefab("Map" + id);
+        map.transform.position = new Vector3(0, (id - 1) * 12, 0);
+        var mc = map.AddComponent<MapController>();
+        mc.id = id;
+        mc.RedEyesPrefab = redEyes;
+        (mc.CompletedSprite, mc.CompletedSpriteHard) = (Sprite("LevelGold"), Sprite("LevelGoldHard"));
+        (mc.CurrentSprite, mc.CurrentSpriteHard) = (Sprite("LevelCurrent"), Sprite("LevelCurrentHard"));
+        (mc.LockedSprite, mc.LockedSpriteHard) = (Sprite("LevelLocked"), Sprite("LevelLockedHard"));
+        (mc.CompletedTextColor, mc.CurrentTextColor, mc.LockedTextColor) = (new Color(1, 0.8f, 0), new Color(0, 1, 1), new Color(0.5f, 0.5f, 0.5f));
+        var levels = Obj("Levels", map.transform);
+        for (int level = 1; level <= 3; level++)
+        {
+            int number = (id - 1) * 3 + level;
+            var ui = Add<LevelUI>("Level" + number, levels.transform);
+            ui.transform.localPosition = new Vector3(level % 2 == 0 ? 2 : -2, level * 3 - 6, 0);
+            ui.ID = new LevelID(id, level);
+            ui.LevelNumber = number;
+            ui.gameObject.AddComponent<SpriteRenderer>();
+            ui.gameObject.AddComponent<Animator>();
+            ui.gameObject.AddComponent<BoxCollider2D>();
+            Add<TMPro.TextMeshPro>("Number", ui.transform).text = number.ToString();
+            var stars = Add<LevelUIStarContainer>("Stars", ui.transform);
+            stars.transform.localPosition = new Vector3(0, -1, 0);
+            stars.Stars = Enumerable.Range(1, 3).Select(i => Add<SpriteRenderer>("Star" + i, stars.transform)).ToList();
+            stars.EmptyStars = Enumerable.Repeat(Sprite("StarEmpty"), 3).ToList();
+            stars.GoldStars = Enumerable.Repeat(Sprite("StarGold"), 3).ToList();
+            ui.StarsContainer = stars;
+        }
+        var box = Add<LootBoxUI>("LootBox" + id, map.transform);
+        box.transform.localPosition = new Vector3(3, 4, 0);
+        (box.map, box.level, box.sublevel) = (id, 2, 3);
+        Set(box, "LootBoxID", $"BOX-{id}-2-3");
+        box.gameObject.AddComponent<Animator>();
+        box.gameObject.AddComponent<SpriteRenderer>().sprite = Sprite("LootBox");
+        box.activeEffect = Obj("LootBoxGlow", box.transform);
+        box.activeEffect.AddComponent<SpriteRenderer>().sprite = Sprite("Glow");
+        box.activeEffect.SetActive(false);
+        return map;
+    }
+}

@@ -1,0 +1,35 @@
+using UnityEngine;
+
+namespace Game.Tests;
+
+/// <summary>Plays the host's scenes by typed commands, as a person at the device would.</summary>
+public sealed class Play
+{
+    readonly StringWriter output = new();
+    public string DataDir { get; }
+
+    public Play(string web, string dataDir = null)
+    {
+        DataDir = dataDir ?? Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+        Environment.SetEnvironmentVariable("ENGINE_DATA_DIR", DataDir);
+        Environment.SetEnvironmentVariable("ENGINE_WEB_BASE", web);
+        PlayerData.Reset();
+        GlobalController.HasLaunched = false;
+        Settings.Initialized = false;
+        Facebook.Unity.FB.Reset();
+        LeanTween.Reset();
+        Console.SetOut(output);
+        TypedInput.Start(Scenes.All);
+    }
+
+    /// <summary>Carries out the command lines and returns what they printed.</summary>
+    public string Do(params string[] commands)
+    {
+        int from = output.GetStringBuilder().Length;
+        foreach (var c in commands) TypedInput.Command(c);
+        return output.ToString().Substring(from);
+    }
+
+    public string Output => output.ToString();
+    public string Show() => TypedInput.Show();
+}
