@@ -81,8 +81,57 @@ public static partial class Scenes
         var points = Add<PointsController>("Points");
         points.Lives = Text("Lives", points.transform);
         points.Gems = Text("Gems", points.transform);
-        Add<LevelSelectController>("LevelSelect");
+        LevelSelect();
         ConnectionPanel();
+    }
+
+    /// <summary>The level panel: three sublevels, then the three topics of the one chosen, and reroll.</summary>
+    static void LevelSelect()
+    {
+        var select = Panel<LevelSelectController>("LevelSelect");
+        select.Animator = select.GetComponent<Animator>();
+        select.Background = select.gameObject.AddComponent<ImageSpriteSwapper>();
+        Swapper(select.Background, "Panel");
+        select.BackgroundText = Text("LevelNumber", select.transform).gameObject.AddComponent<TextColorSwapper>();
+        select.Stars = Enumerable.Range(1, 3).Select(i => Swapper(Add<ImageSpriteSwapper>("SublevelStar" + i, select.transform), "Star")).ToArray();
+        select.Levels = Enumerable.Range(1, 3).Select(i => SelectButton("Sublevel" + i, select.transform)).ToArray();
+        select.SubLevelPanel = Obj("Topics", select.transform);
+        select.SubLevels = Enumerable.Range(1, 3).Select(i => SelectButton("Topic" + i, select.SubLevelPanel.transform)).ToArray();
+        var noCrozzle = Panel<NoCrozzlePanel>("NoCrozzlePanel");
+        Text("NoCrozzleText", noCrozzle.transform, "No puzzles");
+        noCrozzle.close = Button("NoCrozzleClose", noCrozzle.transform, "Close");
+        noCrozzle.back = Button("NoCrozzleBack", noCrozzle.transform, "Back");
+        select.NoCrozzlePanel = noCrozzle;
+        select.RerollButton = Button("Reroll", select.transform, "Reroll");
+        var reroll = select.RerollButton.gameObject.AddComponent<RerollController>();
+        reroll.levelSelectPanel = select.Animator;
+        select.RerollButton.onClick.AddListener(reroll.OnRerollClicked);
+        select.RerollButton.gameObject.SetActive(false);
+    }
+
+    static ImageSpriteSwapper Swapper(ImageSpriteSwapper swapper, string sprite)
+    {
+        (swapper.Active, swapper.Inactive, swapper.Locked) = (Sprite(sprite + "On"), Sprite(sprite + "Off"), Sprite(sprite + "Locked"));
+        return swapper;
+    }
+
+    static LevelSelectButton SelectButton(string name, Transform parent)
+    {
+        var b = Add<LevelSelectButton>(name, parent);
+        b.button = b.gameObject.AddComponent<Button>();
+        b.background = b.GetComponent<Image>();
+        Swapper(b.gameObject.AddComponent<ImageSpriteSwapper>(), "Button");
+        b.text = Text(name + "Text", b.transform);
+        b.text.gameObject.AddComponent<TextColorSwapper>();
+        b.star = Add<Image>(name + "Star", b.transform);
+        b.starBackground = Swapper(Add<ImageSpriteSwapper>(name + "StarBack", b.transform), "StarBack");
+        b.blocked = Add<Image>(name + "Blocked", b.transform);
+        b.blocked.sprite = Sprite("Lock");
+        b.blocked.gameObject.SetActive(false);
+        b.Ribbon = Text(name + "Ribbon", b.transform);
+        b.Ribbon.gameObject.AddComponent<TextColorSwapper>();
+        b.RibbonSpriteSwapper = Swapper(Add<ImageSpriteSwapper>(name + "RibbonBack", b.transform), "Ribbon");
+        return b;
     }
 
     static void Game()

@@ -59,3 +59,29 @@ public class SignInJobTests : IClassFixture<ServerFixture>
         Assert.Equal(54, PlayerData.valvirex.Count);
     }
 }
+
+public class LevelSelectJobTests
+{
+    [Fact]
+    public void ATopicOfTheCurrentLevelStartsItsPuzzleAndPoolsTheOtherTwo()
+    {
+        var play = new Play(null);
+        play.Do("tap Login", "wait 1", "tap Level1");
+        var show = play.Show();
+        Assert.Contains("LevelSelect @(0,0) [PanelOff] open", show);
+        Assert.Contains("Sublevel1 @(0,0) [ButtonOn] button", show);
+        Assert.Contains("Sublevel2 @(0,0) [ButtonLocked] button off", show);
+
+        play.Do("tap Sublevel1");
+        var topics = PlayerData.valvirex.Where(b => b.level_id == "01-01-01").ToList();
+        Assert.Contains($"Topic2Text @(0,0) \"{topics[1].topic.ToUpper()}\"", play.Show());
+
+        play.Do("tap Topic2", "wait 1");
+        Assert.StartsWith("scene: Game", play.Show());
+        Assert.Equal(topics[1].crozzle_id, CrossSceneDataReceiver.CurrentCrozzleBoard.crozzle_id);
+        Assert.Equal("01-01-01", CrossSceneDataReceiver.LevelID.ToString());
+        var pool = GlobalController.LoadCachedRerollValvirex().Select(b => b.crozzle_id).ToList();
+        Assert.Contains(topics[0].crozzle_id, pool);
+        Assert.Contains(topics[2].crozzle_id, pool);
+    }
+}
