@@ -32,6 +32,7 @@ namespace Firebase.Messaging
     public sealed class TokenReceivedEventArgs : EventArgs { public string Token { get; } }
     public sealed class MessageReceivedEventArgs : EventArgs { }
 
+#pragma warning disable CS0067 // raised by the real service only
     public static class FirebaseMessaging
     {
         public static event EventHandler<TokenReceivedEventArgs> TokenReceived;
