@@ -82,7 +82,23 @@ public static partial class Scenes
         points.Lives = Text("Lives", points.transform);
         points.Gems = Text("Gems", points.transform);
         LevelSelect();
+        LivesPanels();
         ConnectionPanel();
+    }
+
+    /// <summary>The lives timer, the lives-depleted panel and the store it may open.</summary>
+    static void LivesPanels()
+    {
+        var timer = Obj("LivesTimer", null, typeof(RectTransform), typeof(Animator));
+        Text("LivesTimerText", timer.transform);
+        timer.AddComponent<LivesTimer>();
+        var depleted = Panel<LivesDepletedPanel>("LivesDepletedPanel");
+        Set(depleted, "refillLivesButton", Button("RefillLives", depleted.transform, "Refill"));
+        Set(depleted, "closeButton", Button("LivesDepletedClose", depleted.transform, "Close"));
+        Set(depleted, "timerText", Text("NextLife", depleted.transform));
+        Set(depleted, "timerTextFlat", Text("NextLifeFlat", depleted.transform));
+        var store = Panel<IAPController>("Store");
+        store.Close = Button("StoreClose", store.transform, "Close");
     }
 
     /// <summary>The level panel: three sublevels, then the three topics of the one chosen, and reroll.</summary>

@@ -85,3 +85,19 @@ public class LevelSelectJobTests
         Assert.Contains(topics[2].crozzle_id, pool);
     }
 }
+
+public class NoLivesJobTests
+{
+    [Fact]
+    public void ALevelTappedWithNoLivesOpensTheLivesDepletedPanel()
+    {
+        var play = new Play(null);
+        play.Do("tap Login", "wait 1");
+        LivesController.Count = 0;
+        play.Do("tap Level1");
+        var show = play.Show();
+        Assert.Contains("LivesDepletedPanel @(0,0) open", show);
+        Assert.DoesNotContain("LevelSelect @(0,0) [PanelOff] open", show);
+        Assert.Matches("NextLife @\\(0,0\\) \"(29:5|30:00)", show);
+    }
+}
