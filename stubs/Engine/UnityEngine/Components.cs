@@ -46,9 +46,6 @@ namespace UnityEngine
         public void SetBool(string name, bool value) => bools[name] = value;
         public bool GetBool(string name) => bools.TryGetValue(name, out var v) && v;
         public void SetTrigger(string name) => triggers.Add(name);
-        public void ResetTrigger(string name) => triggers.Remove(name);
-        /// <summary>Whether a trigger was set and not reset (what the state machine would react to).</summary>
-        public bool IsTriggerSet(string name) => triggers.Contains(name);
     }
 
     public abstract class StateMachineBehaviour : ScriptableObject
@@ -72,10 +69,9 @@ namespace UnityEngine
         public AudioClip clip { get; set; }
         public float time { get; set; }
         public bool isPlaying { get; private set; }
-        public AudioClip lastOneShot { get; private set; }
         public void Play() { isPlaying = clip != null; time = 0; }
         public void Stop() => isPlaying = false;
-        public void PlayOneShot(AudioClip c) => lastOneShot = c;
+        public void PlayOneShot(AudioClip c) { }
     }
 
     public sealed class Sprite : Object { }

@@ -83,7 +83,7 @@ namespace UnityEngine
 
         static void Tap(GameObject g)
         {
-            var data = new PointerEventData { position = ScreenPoint(g), pressPosition = ScreenPoint(g), enterEventCamera = Camera.main };
+            var data = new PointerEventData { position = ScreenPoint(g), enterEventCamera = Camera.main };
             Input.mousePosition = data.position;
             var toggle = g.GetComponent<Toggle>();
             if (toggle != null && toggle.isActiveAndEnabled && toggle.IsInteractable()) { toggle.isOn = !toggle.isOn; return; }
@@ -100,7 +100,7 @@ namespace UnityEngine
                 .Any(h => h is IBeginDragHandler || h is IDragHandler || h is IEndDragHandler));
             if (target == null) { Console.WriteLine("nothing to drag"); return; }
             var start = ScreenPoint(g);
-            var data = new PointerEventData { position = start, pressPosition = start, enterEventCamera = Camera.main };
+            var data = new PointerEventData { position = start, enterEventCamera = Camera.main };
             Input.mousePosition = start;
             foreach (var h in target.GetComponents<IBeginDragHandler>()) h.OnBeginDrag(data);
             const int steps = 10;
@@ -110,7 +110,7 @@ namespace UnityEngine
                 var cam = Camera.main;
                 Vector2 end = cam != null ? (Vector2)cam.WorldToScreenPoint(new Vector3(x, y, 0)) : new Vector2(x, y);
                 var next = start + (end - start) * (i / (float)steps);
-                data = new PointerEventData { position = next, pressPosition = start, delta = next - data.position, enterEventCamera = cam };
+                data = new PointerEventData { position = next, delta = next - data.position, enterEventCamera = cam };
                 Input.mousePosition = next;
                 foreach (var h in target.GetComponents<IDragHandler>()) h.OnDrag(data);
             }
