@@ -77,6 +77,7 @@ public static partial class Scenes
         Add<EventManager>("EventManager");
         var theme = Add<MapTheme>("MapTheme");
         theme.gameObject.AddComponent<MapMover>().cam = cam;
+        theme.LootBoxView = LootBoxView(theme);
         Add<PointerUI>("PointerUI").gameObject.AddComponent<SpriteRenderer>().sprite = Sprite("Pointer");
         var points = Add<PointsController>("Points");
         points.Lives = Text("Lives", points.transform);
@@ -84,6 +85,34 @@ public static partial class Scenes
         LevelSelect();
         LivesPanels();
         ConnectionPanel();
+    }
+
+    /// <summary>The loot box view: every piece tagged LootBoxView, as resetView expects; hidden until a box opens.</summary>
+    static GameObject LootBoxView(MapTheme theme)
+    {
+        var view = Add<LootBoxViewController>("LootBoxView");
+        GameObject Piece(string name, params Type[] types)
+        {
+            var g = Obj(name, view.transform, types);
+            g.tag = "LootBoxView";
+            return g;
+        }
+        view.chest_closed = Sprite("ChestClosed");
+        view.chest = Piece("Chest", typeof(SpriteRenderer), typeof(Animator), typeof(Chest));
+        view.rays = Piece("Rays", typeof(SpriteRenderer), typeof(ChestRays));
+        view.background = Piece("LootBoxBackground", typeof(SpriteRenderer));
+        var close = Button("LootBoxClose", view.transform, "Close");
+        close.tag = "LootBoxView";
+        close.onClick.AddListener(theme.OnCloseLootBoxUIClick);
+        view.button = close.gameObject;
+        view.confetti = Piece("Confetti", typeof(ParticleSystem));
+        view.ParticlesLeft = Piece("RewardParticlesLeft", typeof(Animator), typeof(RewardParticlesLeft));
+        view.ParticlesMiddle = Piece("RewardParticlesMiddle", typeof(Animator), typeof(RewardParticlesMiddle));
+        view.ParticlesRight = Piece("RewardParticlesRight", typeof(Animator), typeof(RewardParticlesRight));
+        view.LastReward = Piece("LastReward", typeof(Animator), typeof(LastReward));
+        view.LastReward.AddComponent<TMPro.TextMeshProUGUI>().text = "+3";
+        view.gameObject.SetActive(false);
+        return view.gameObject;
     }
 
     /// <summary>The lives timer, the lives-depleted panel and the store it may open.</summary>

@@ -361,7 +361,7 @@ public class AnalyticsController : Singleton<AnalyticsController>
     {
         FirebaseAnalytics.LogEvent(LOOTBOX_OPENED_EVENT,
             new Parameter(LOOTBOX_ID, lootboxId),
-            new Parameter(CURR_LEVEL_ID, CrossSceneDataReceiver.LevelID.ToString()));
+            new Parameter(CURR_LEVEL_ID, CrossSceneDataReceiver.LevelID != null ? CrossSceneDataReceiver.LevelID.ToString() : string.Empty));
     }
 
     public static void LogEventShareScreenshotSuccess()

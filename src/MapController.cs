@@ -214,8 +214,9 @@ public class MapController : MonoBehaviour {
 
             KeyValuePair<string, LootBoxUI> ui = item;
 
-            // Boxes the player has already opened are hidden.
-            if (PlayerData.progress.user.OpenedBoxes.Contains(item.Value.getID)) {
+            // Boxes the player has already opened are hidden; offline progress from the cache may
+            // have no user.
+            if (PlayerData.progress.user?.OpenedBoxes?.Contains(item.Value.getID) == true) {
                 item.Value.gameObject.SetActive(false);
             }
 

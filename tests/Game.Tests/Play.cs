@@ -14,6 +14,7 @@ public sealed class Play
         Environment.SetEnvironmentVariable("ENGINE_DATA_DIR", DataDir);
         Environment.SetEnvironmentVariable("ENGINE_WEB_BASE", web);
         PlayerData.Reset();
+        foreach (var f in typeof(CrossSceneDataReceiver).GetFields()) f.SetValue(null, null);
         GlobalController.HasLaunched = false;
         Settings.Initialized = false;
         Facebook.Unity.FB.Reset();
