@@ -179,12 +179,6 @@ public static partial class Scenes
         return b;
     }
 
-    static void Game()
-    {
-        MainCamera();
-        Add<EventManager>("EventManager");
-    }
-
     // ---- assets ----
 
     /// <summary>NoResourceLoader's inspector lists: map themes and the bundled puzzle sets of each locale.</summary>

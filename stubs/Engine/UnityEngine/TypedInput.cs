@@ -106,13 +106,13 @@ namespace UnityEngine
             const int steps = 10;
             for (int i = 1; i <= steps; i++)
             {
-                Runtime.Frame();
                 var cam = Camera.main;
                 Vector2 end = cam != null ? (Vector2)cam.WorldToScreenPoint(new Vector3(x, y, 0)) : new Vector2(x, y);
                 var next = start + (end - start) * (i / (float)steps);
                 data = new PointerEventData { position = next, delta = next - data.position, enterEventCamera = cam };
                 Input.mousePosition = next;
                 foreach (var h in target.GetComponents<IDragHandler>()) h.OnDrag(data);
+                Runtime.Frame();
             }
             foreach (var h in target.GetComponents<IEndDragHandler>()) h.OnEndDrag(data);
         }
