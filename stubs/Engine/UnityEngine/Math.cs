@@ -148,6 +148,7 @@ namespace UnityEngine
     public static class Random
     {
         static System.Random rng = Seeded();
+        internal static void Reseed() => rng = Seeded();
         static System.Random Seeded()
         {
             var seed = Environment.GetEnvironmentVariable("ENGINE_SEED");

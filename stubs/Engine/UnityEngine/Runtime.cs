@@ -35,7 +35,7 @@ namespace UnityEngine
             foreach (var g in objects) { g.destroyed = true; g.components.ForEach(c => c.destroyed = true); }
             objects.Clear(); coroutines.Clear(); destroyQueue.Clear(); pendingLoads.Clear();
             Scenes = scenes.ToList(); ActiveScene = null; suppress = 0; QuitRequested = false;
-            FrameHooks = null; Time.frameCount = 0; Input.Reset(); SceneManager.ResetEvents();
+            FrameHooks = null; Time.frameCount = 0; Random.Reseed(); Input.Reset(); SceneManager.ResetEvents();
         }
 
         /// <summary>A GameObject outside every scene: it gets no lifecycle calls.</summary>

@@ -1,0 +1,79 @@
+using UnityEngine;
+using Valvirex.API;
+using Xunit;
+
+namespace Game.Tests;
+
+public class GameJobTests : IClassFixture<ServerFixture>
+{
+    readonly string url;
+    public GameJobTests(ServerFixture server) => url = server.Url;
+
+    /// <summary>Signs in and starts the first topic of level 1 (the body crossword, 3 pieces, 7 moves).</summary>
+    static Play StartLevel1(string web)
+    {
+        Environment.SetEnvironmentVariable("ENGINE_SEED", "1");
+        Environment.SetEnvironmentVariable("ENGINE_DEVICE_ID", Guid.NewGuid().ToString("N"));
+        var play = new Play(web);
+        play.Do("tap Login", "wait 1", "tap Level1", "tap Sublevel1", "tap Topic1", "wait 1");
+        return play;
+    }
+
+    [Fact]
+    public void PiecesSpreadMergeBesideTheirNeighbourAndCostAMoveWhenDroppedOnAnother()
+    {
+        var play = StartLevel1(null);
+        var show = play.Show();
+        Assert.Contains("Topic @(0,0) \"BODY\"", show);
+        Assert.Contains("MovesLeftText @(0,0) \"7\"", show);
+        Assert.Contains("Gems @(0,0) \"15\"", show);
+        Assert.Equal(3, Board.Pieces);
+        Assert.False(Board.Overlapping());
+
+        var k = Board.Tiles.Single(t => t.Letter == "K");
+        var m = Board.Tiles.Single(t => t.Letter == "M");
+        play.Do(Board.DragCommand(k, m.transform.position), "wait 1");
+        Assert.Contains("MovesLeftText @(0,0) \"6\"", play.Show());
+        Assert.Equal(3, Board.Pieces);
+        Assert.False(Board.Overlapping());
+
+        var n = Board.Tiles.Single(t => t.Letter == "N" && t.TileGroup == k.TileGroup);
+        var lastE = Board.Tiles.Where(t => t.Letter == "E").OrderBy(t => t.OriginalPosition.x).Last();
+        play.Do(Board.DragCommand(n, lastE.transform.position + Vector3.left), "wait 1");
+        Assert.Contains("CrozzyText @(0,0) \"Right letter, wrong place!\"", play.Show());
+        Assert.Contains("MovesLeftText @(0,0) \"6\"", play.Show());
+
+        var (t1, t2) = Board.Neighbours();
+        Board.PutBeside(play, t1, t2);
+        Assert.Equal(2, Board.Pieces);
+        Assert.Equal(t1.OriginalPosition - t2.OriginalPosition, t1.transform.position - t2.transform.position);
+    }
+
+    [Fact]
+    public void TheLastMergeWinsAndContinueSendsTheStarsAndShards()
+    {
+        var play = StartLevel1(url);
+        var user = PlayerData.currentUser.user_id;
+        Board.Solve(play);
+        play.Do("wait 6");
+        Assert.Contains("WinPanel @(0,0) open", play.Show());
+        int shards = Enumerable.Range(1, 5).Count(i => play.Show().Contains($"Shard{i} @"));
+        Assert.InRange(shards, 3, 5);
+
+        var output = play.Do("tap Continue", "wait 2");
+        Assert.Contains("[analytics] level_finish", output);
+        Assert.Contains("outcome=pass", output);
+        var show = play.Show();
+        Assert.StartsWith("scene: Map", show);
+        Assert.Contains("Star1 @(-2,8.5) [StarGold]", show);
+        Assert.Contains("SublevelStar1 @(0,0) [StarOn]", show);
+        Assert.Contains("Sublevel2 @(0,0) [ButtonOn] button", show);
+
+        UserProgress progress = null;
+        UserProgress.Get(user, "en_GB", p => progress = p, (c, p, m) => Assert.Fail("no progress"));
+        var game = Assert.Single(progress.games);
+        Assert.Equal(("01-01-01", "2"), (game.level_id, game.stars));
+        Assert.Equal(shards, progress.user.shards);
+        Assert.Equal(0, GlobalController.LoadPlayedOnOfflineMode().Count);
+    }
+}
