@@ -19,6 +19,21 @@ public class GameJobTests : IClassFixture<ServerFixture>
         return play;
     }
 
+    /// <summary>Drops the K piece on the M tile of another piece.</summary>
+    static void InvalidMove(Play play)
+    {
+        var k = Board.Tiles.Single(t => t.Letter == "K");
+        var m = Board.Tiles.Single(t => t.Letter == "M");
+        play.Do(Board.DragCommand(k, m.transform.position), "wait 1");
+    }
+
+    static UserProgress Progress(string user)
+    {
+        UserProgress progress = null;
+        UserProgress.Get(user, "en_GB", p => progress = p, (c, p, m) => Assert.Fail("no progress"));
+        return progress;
+    }
+
     [Fact]
     public void PiecesSpreadMergeBesideTheirNeighbourAndCostAMoveWhenDroppedOnAnother()
     {
@@ -30,13 +45,12 @@ public class GameJobTests : IClassFixture<ServerFixture>
         Assert.Equal(3, Board.Pieces);
         Assert.False(Board.Overlapping());
 
-        var k = Board.Tiles.Single(t => t.Letter == "K");
-        var m = Board.Tiles.Single(t => t.Letter == "M");
-        play.Do(Board.DragCommand(k, m.transform.position), "wait 1");
+        InvalidMove(play);
         Assert.Contains("MovesLeftText @(0,0) \"6\"", play.Show());
         Assert.Equal(3, Board.Pieces);
         Assert.False(Board.Overlapping());
 
+        var k = Board.Tiles.Single(t => t.Letter == "K");
         var n = Board.Tiles.Single(t => t.Letter == "N" && t.TileGroup == k.TileGroup);
         var lastE = Board.Tiles.Where(t => t.Letter == "E").OrderBy(t => t.OriginalPosition.x).Last();
         play.Do(Board.DragCommand(n, lastE.transform.position + Vector3.left), "wait 1");
@@ -69,11 +83,94 @@ public class GameJobTests : IClassFixture<ServerFixture>
         Assert.Contains("SublevelStar1 @(0,0) [StarOn]", show);
         Assert.Contains("Sublevel2 @(0,0) [ButtonOn] button", show);
 
-        UserProgress progress = null;
-        UserProgress.Get(user, "en_GB", p => progress = p, (c, p, m) => Assert.Fail("no progress"));
+        var progress = Progress(user);
         var game = Assert.Single(progress.games);
         Assert.Equal(("01-01-01", "2"), (game.level_id, game.stars));
         Assert.Equal(shards, progress.user.shards);
         Assert.Equal(0, GlobalController.LoadPlayedOnOfflineMode().Count);
+    }
+
+    [Fact]
+    public void TheMagnetMergesAPairForAGemButNotAfterTheFinalMergeOrWithoutGems()
+    {
+        var play = StartLevel1(url);
+        var output = play.Do("tap Magnet", "wait 1");
+        Assert.Contains("[analytics] booster_used booster=magnet pieces_left_before=3", output);
+        Assert.Equal(2, Board.Pieces);
+        Assert.Equal(14, PlayerData.currentUser.gems);
+
+        PlayerData.currentUser.gems = 0;
+        play.Do("tap Magnet", "wait 1");
+        Assert.Contains("Store @(0,0) open", play.Show());
+        Assert.Equal(2, Board.Pieces);
+        play.Do("tap StoreClose", "wait 1");
+
+        PlayerData.currentUser.gems = 5;
+        Board.Solve(play);
+        output = play.Do("tap Magnet", "wait 1");
+        Assert.DoesNotContain("booster_used", output);
+        Assert.Equal(5, PlayerData.currentUser.gems);
+    }
+
+    [Fact]
+    public void OutOfMovesOffersMovesForGemsOrAVideoAndNoThanksLoses()
+    {
+        var play = StartLevel1(url);
+        for (int i = 0; i < 7; i++) InvalidMove(play);
+        Assert.Contains("BuyMovesPanel @(0,0) open", play.Show());
+        play.Do("tap BuyMoves", "wait 2");
+        Assert.Contains("MovesLeftText @(0,0) \"2\"", play.Show());
+        Assert.DoesNotContain("BuyMovesPanel @(0,0) open", play.Show());
+        Assert.Equal(13, PlayerData.currentUser.gems);
+
+        InvalidMove(play);
+        InvalidMove(play);
+        var output = play.Do("tap WatchVideo", "wait 3");
+        Assert.Contains("[ads] reward video loaded: no", output);
+        Assert.Contains("MovesLeftText @(0,0) \"2\"", play.Show());
+        Assert.DoesNotContain("WatchVideo", play.Show());
+
+        InvalidMove(play);
+        InvalidMove(play);
+        play.Do("tap NoThanks", "wait 1");
+        Assert.Contains("LossPanel @(0,0) open", play.Show());
+        Assert.Equal(4, LivesController.Count);
+    }
+
+    [Fact]
+    public void ALostGameCostsALifeAndItsResultIsSentWithScoreZero()
+    {
+        var play = StartLevel1(url);
+        var user = PlayerData.currentUser.user_id;
+        for (int i = 0; i < 7; i++) InvalidMove(play);
+        play.Do("tap NoThanks", "wait 1", "tap Retry", "wait 2");
+        Assert.StartsWith("scene: Game", play.Show());
+        Assert.Contains("MovesLeftText @(0,0) \"7\"", play.Show());
+        Assert.Equal("0", Assert.Single(Progress(user).games).score);
+
+        LivesController.Count = 1;
+        for (int i = 0; i < 7; i++) InvalidMove(play);
+        var output = play.Do("tap NoThanks", "wait 1", "tap Retry", "wait 1");
+        Assert.Contains("[analytics] out_of_lives", output);
+        Assert.Contains("LivesDepletedPanel @(0,0) open", play.Show());
+
+        play.Do("tap LivesDepletedClose", "wait 2");
+        Assert.StartsWith("scene: Map", play.Show());
+        Assert.Contains("Lives @(0,0) \"0\"", play.Show());
+    }
+
+    [Fact]
+    public void BackTwiceWithinTwoAndAHalfSecondsLeavesForTheMapAtTheCostOfALife()
+    {
+        var play = StartLevel1(null);
+        play.Do("tap TutorialOk0", "key Escape");
+        Assert.Contains("CrozzyText @(0,0) \"Press back again to leave. You will lose a life!\"", play.Show());
+        play.Do("wait 3", "key Escape", "wait 1");
+        Assert.StartsWith("scene: Game", play.Show());
+        var output = play.Do("key Escape", "wait 1");
+        Assert.Contains("[analytics] level_exit", output);
+        play.Do("wait 1");
+        Assert.StartsWith("scene: Map", play.Show());
+        Assert.Equal(4, LivesController.Count);
     }
 }
