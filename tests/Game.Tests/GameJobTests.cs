@@ -173,4 +173,57 @@ public class GameJobTests : IClassFixture<ServerFixture>
         Assert.StartsWith("scene: Map", play.Show());
         Assert.Equal(4, LivesController.Count);
     }
+
+    [Fact]
+    public void GamesFinishedOfflineAndGemsAndShardsAreSentAtTheNextOnlineSignIn()
+    {
+        var play = StartLevel1(null);
+        play.Do("tap Magnet", "wait 1");
+        Board.Solve(play);
+        play.Do("wait 6", "tap Continue", "wait 2");
+        int shards = PlayerData.currentUser.shards;
+        Assert.Single(GlobalController.LoadPlayedOnOfflineMode());
+        Assert.Equal((-1, shards), (GlobalController.LoadGemsUsedOffline(), GlobalController.LoadShardsOffline()));
+
+        var online = new Play(url, play.DataDir);
+        var output = online.Do("tap Login", "wait 1");
+        Assert.Contains("games_multi", output);
+        Assert.Empty(GlobalController.LoadPlayedOnOfflineMode());
+        Assert.Equal((0, 0), (GlobalController.LoadGemsUsedOffline(), GlobalController.LoadShardsOffline()));
+        var progress = Progress(PlayerData.currentUser.user_id);
+        Assert.Equal("01-01-01", Assert.Single(progress.games).level_id);
+        Assert.Equal((14, shards), (progress.user.gems, progress.user.shards));
+        Assert.Contains("Gems @(0,0) \"14\"", online.Show());
+    }
+
+    [Fact]
+    public void AskSharesAScreenshotOfTheBoardOnline()
+    {
+        var play = StartLevel1(url);
+        var output = play.Do("tap Ask", "wait 1");
+        Assert.Contains("SharePanel @(0,0) open", play.Show());
+        Assert.Contains("[share] text=", output);
+        Assert.Contains("[analytics] share_screenshot_success", output);
+        var png = File.ReadAllBytes(Path.Combine(play.DataDir, "screenshot.png"));
+        Assert.Equal(new byte[] { 137, 80, 78, 71 }, png.Take(4));
+    }
+
+    [Fact]
+    public void TheTutorialOfTheCompletedGamesCountAndTheReviewAtLevelOneThreeOneOpen()
+    {
+        var play = StartLevel1(null);
+        Assert.Contains("Tutorial0 @(0,0) open", play.Show());
+        Assert.DoesNotContain("Tutorial1 @(0,0) open", play.Show());
+        Assert.DoesNotContain("ReviewPanel @(0,0) open", play.Show());
+
+        CrossSceneDataReceiver.LevelID = new LevelID(1, 3, 1);
+        PlayerData.progress.games.Add(new UserProgress.Game { stars = "2", level_id = "01-01-01" });
+        Singleton<GlobalController>.Instance.LoadGame(CrossSceneDataReceiver.CurrentCrozzleBoard);
+        play.Do("wait 1");
+        Assert.DoesNotContain("Tutorial0 @(0,0) open", play.Show());
+        Assert.Contains("Tutorial1 @(0,0) open", play.Show());
+        Assert.Contains("ReviewPanel @(0,0) open", play.Show());
+        var output = play.Do("tap Review");
+        Assert.DoesNotContain("[url]", output);
+    }
 }
