@@ -39,6 +39,7 @@ public static partial class Scenes
         Text("Magnet", null, "Magnet").gameObject.AddComponent<MagnetButton>();
         var gems = Add<IngameGemsController>("IngameGems");
         gems.Gems = Text("Gems", gems.transform);
+        GemButton(gems.transform);
         gems.Diamonds = Add<Image>("Diamonds", gems.transform).gameObject;
         gems.Diamonds.GetComponent<Image>().sprite = Sprite("Diamonds");
         Add<ProgressController>("Progress");

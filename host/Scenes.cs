@@ -82,6 +82,9 @@ public static partial class Scenes
         var points = Add<PointsController>("Points");
         points.Lives = Text("Lives", points.transform);
         points.Gems = Text("Gems", points.transform);
+        GemButton(points.transform);
+        points.gameObject.AddComponent<Animator>();
+        points.gameObject.AddComponent<PanelVisibilityController>();
         LevelSelect();
         LivesPanels();
         ConnectionPanel();
@@ -128,7 +131,20 @@ public static partial class Scenes
         Set(depleted, "timerTextFlat", Text("NextLifeFlat", depleted.transform));
         var store = Panel<IAPController>("Store");
         store.Close = Button("StoreClose", store.transform, "Close");
+        var purchaser = store.gameObject.AddComponent<IAPPurchaser>();
+        foreach (var (size, price) in new[] { ("small", 0.99m), ("medium", 2.99m), ("large", 5.99m) })
+        {
+            var pack = Add<UnityEngine.Purchasing.IAPButton>("GemPack" + char.ToUpper(size[0]) + size.Substring(1), store.transform);
+            pack.gameObject.AddComponent<TMPro.TextMeshProUGUI>().text = $"{size} gem pack {price}";
+            (pack.productId, pack.price) = ("consumable.gempack." + size, price);
+            pack.onPurchaseComplete.AddListener(purchaser.OnPurchaseCompleted);
+            pack.onPurchaseFailed.AddListener(purchaser.OnPurchaseFailed);
+        }
+        Obj("Freeze", null, typeof(Animator), typeof(Image)).AddComponent<IAPLoadingPanel>().GetComponent<Image>().raycastTarget = false;
     }
+
+    /// <summary>The gem button that opens the store.</summary>
+    static void GemButton(Transform parent) => Button("GemButton", parent, "+").gameObject.AddComponent<IAPDiamondButton>();
 
     /// <summary>The level panel: three sublevels, then the three topics of the one chosen, and reroll.</summary>
     static void LevelSelect()

@@ -139,8 +139,8 @@ public class AnalyticsController : Singleton<AnalyticsController>
         FirebaseAnalytics.LogEvent(BOOSTER_USED_EVENT,
             new Parameter(BOOSTER, booster),
             new Parameter(PIECES_LEFT_BEFORE, piecesLeft),
-            new Parameter(LEVEL_ID, CrossSceneDataReceiver.LevelID.ToString()),
-            new Parameter(CROZZLE_ID, CurrentCrozzleBoard().crozzle_id),
+            new Parameter(LEVEL_ID, CurrentLevelId()),
+            new Parameter(CROZZLE_ID, CurrentCrozzleId()),
             new Parameter(GEMS_COUNT, PlayerData.currentUser.gems),
             new Parameter(LIVES_LEFT, LivesController.Count));
     }
@@ -159,8 +159,8 @@ public class AnalyticsController : Singleton<AnalyticsController>
             new Parameter(TYPE, type),
             new Parameter(AMOUNT, amount),
             new Parameter(CURRENCY, currency),
-            new Parameter(LEVEL_ID, CrossSceneDataReceiver.LevelID.ToString()),
-            new Parameter(CROZZLE_ID, CurrentCrozzleBoard().crozzle_id));
+            new Parameter(LEVEL_ID, CurrentLevelId()),
+            new Parameter(CROZZLE_ID, CurrentCrozzleId()));
     }
 
     public static void LogEventIapFail(string type, double amount, string currency, string reason)
@@ -169,8 +169,8 @@ public class AnalyticsController : Singleton<AnalyticsController>
             new Parameter(TYPE, type),
             new Parameter(AMOUNT, amount),
             new Parameter(CURRENCY, currency),
-            new Parameter(LEVEL_ID, CrossSceneDataReceiver.LevelID.ToString()),
-            new Parameter(CROZZLE_ID, CurrentCrozzleBoard().crozzle_id),
+            new Parameter(LEVEL_ID, CurrentLevelId()),
+            new Parameter(CROZZLE_ID, CurrentCrozzleId()),
             new Parameter(REASON, reason));
     }
 
@@ -361,7 +361,7 @@ public class AnalyticsController : Singleton<AnalyticsController>
     {
         FirebaseAnalytics.LogEvent(LOOTBOX_OPENED_EVENT,
             new Parameter(LOOTBOX_ID, lootboxId),
-            new Parameter(CURR_LEVEL_ID, CrossSceneDataReceiver.LevelID != null ? CrossSceneDataReceiver.LevelID.ToString() : string.Empty));
+            new Parameter(CURR_LEVEL_ID, CurrentLevelId()));
     }
 
     public static void LogEventShareScreenshotSuccess()
@@ -401,6 +401,20 @@ public class AnalyticsController : Singleton<AnalyticsController>
         // The value is the test id, a colon and space, then the bool's text, e.g. "t1" and true
         // give "t1: True".
         FirebaseAnalytics.SetUserProperty(CURRENT_TEST_GROUP_USER_PROP, abTestId + ": " + isInAbTest);
+    }
+
+    /// <summary>
+    /// Level and board of the events that can also come from the map, before any level was played
+    /// in this run; empty and -1 then, as in LogEventLevelFinish.
+    /// </summary>
+    private static string CurrentLevelId()
+    {
+        return CrossSceneDataReceiver.LevelID != null ? CrossSceneDataReceiver.LevelID.ToString() : string.Empty;
+    }
+
+    private static long CurrentCrozzleId()
+    {
+        return CurrentCrozzleBoard() != null ? CurrentCrozzleBoard().crozzle_id : -1;
     }
 
     /// <summary>

@@ -140,6 +140,7 @@ namespace UnityEngine
                 if (toggle != null) parts.Add(toggle.isOn ? "toggle on" : "toggle off");
                 var animator = g.GetComponent<Animator>();
                 if (animator != null && animator.GetBool("OneWay")) parts.Add("open");
+                if (animator != null && animator.GetBool("Hide")) parts.Add("hidden");
                 if (parts.Count == 0) continue;
                 var name = counts[g.name] > 1 ? $"{g.name}#{seen[g.name]}" : g.name;
                 var p = g.transform.position;

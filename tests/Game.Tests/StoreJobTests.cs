@@ -1,0 +1,101 @@
+using UnityEngine;
+using UnityEngine.Purchasing;
+using Xunit;
+
+namespace Game.Tests;
+
+public class StoreJobTests : IClassFixture<ServerFixture>
+{
+    readonly string url;
+    public StoreJobTests(ServerFixture server) => url = server.Url;
+
+    Play SignedIn(string web)
+    {
+        Environment.SetEnvironmentVariable("ENGINE_DEVICE_ID", Guid.NewGuid().ToString("N"));
+        var play = new Play(web);
+        play.Do("tap Login", "wait 1");
+        return play;
+    }
+
+    [Fact]
+    public void LivesComeBackEveryThirtyMinutesAndRefillForTenGemsOnTheServer()
+    {
+        var play = SignedIn(url);
+        LivesController.Count = 3;
+        LivesController.Timer = System.DateTime.UtcNow.AddMinutes(-31);
+        play.Do("wait 1");
+        Assert.Contains("Lives @(0,0) \"4\"", play.Show());
+        Assert.Matches("LivesTimerText @\\(0,0\\) \"2[89]:[0-5][0-9]\"", play.Show());
+
+        LivesController.Count = 0;
+        play.Do("tap Level1", "tap RefillLives", "wait 1");
+        Assert.DoesNotContain("LivesDepletedPanel @(0,0) open", play.Show());
+        Assert.Contains("Lives @(0,0) \"5\"", play.Show());
+        Assert.Contains("Gems @(0,0) \"5\"", play.Show());
+        Assert.Equal(0, GlobalController.LoadGemsUsedOffline());
+
+        LivesController.Count = 0;
+        play.Do("tap Level1", "tap RefillLives", "wait 1");
+        Assert.Contains("Store @(0,0) open", play.Show());
+        Assert.Equal(0, LivesController.Count);
+    }
+
+    [Fact]
+    public void RefillOfflineIsRecordedAndClosingThePanelInAGameEndsIt()
+    {
+        var play = SignedIn(null);
+        LivesController.Count = 0;
+        play.Do("tap Level1", "tap RefillLives", "wait 1");
+        Assert.Equal((5, 5, -10), (LivesController.Count, PlayerData.currentUser.gems, GlobalController.LoadGemsUsedOffline()));
+
+        play.Do("tap Level1", "tap Sublevel1", "tap Topic1", "wait 1");
+        LivesController.Count = 0;
+        EventManager.Instance.Invoke(new LivesDepletedEvent());
+        var output = play.Do("tap LivesDepletedClose", "wait 2");
+        Assert.Contains("[analytics] level_finish", output);
+        Assert.StartsWith("scene: Map", play.Show());
+    }
+
+    [Fact]
+    public void TheGemButtonOpensTheStoreWhereBillingAnswersUnpaidAndCloseReleasesTheWaiters()
+    {
+        var play = SignedIn(url);
+        GlobalController.UpdateUsedGemsOffline(2);
+        play.Do("tap GemButton", "wait 1");
+        var show = play.Show();
+        Assert.Contains("Store @(0,0) open", show);
+        Assert.Contains("Points @(0,0) hidden", show);
+        Assert.Equal(0, GlobalController.LoadGemsUsedOffline());
+
+        var output = play.Do("tap GemPackSmall", "wait 1");
+        Assert.Contains("[billing] purchase consumable.gempack.small: declined (unpaid)", output);
+        Assert.Contains("[analytics] store_visit click_package=consumable.gempack.small outcome=fail origin=Map", output);
+
+        bool released = false;
+        EventManager.Instance.AddListener<PurchaseFailedEvent>(e => released = true);
+        play.Do("tap StoreClose", "wait 1");
+        Assert.True(released);
+        Assert.DoesNotContain("Store @(0,0) open", play.Show());
+        Assert.DoesNotContain("hidden", play.Show());
+    }
+
+    [Fact]
+    public void APurchaseCompletedByTheTestSendsItsReceiptAndTheWaitingRerollGoesOn()
+    {
+        var play = SignedIn(url);
+        play.Do("tap Level1", "tap Sublevel1");
+        PlayerData.currentUser.gems = 0;
+        play.Do("tap Reroll", "wait 1");
+        Assert.Contains("Store @(0,0) open", play.Show());
+
+        var token = Guid.NewGuid().ToString("N");
+        ServerStandIn.MarkPaid(token);
+        GameObject.Find("GemPackSmall").GetComponent<IAPButton>().CompletePurchase(token);
+        var output = play.Do("wait 2");
+        Assert.Contains("[analytics] iap_success type=consumable.gempack.small", output);
+        Assert.Contains("[analytics] topic_reroll", output);
+        Assert.DoesNotContain("Store @(0,0) open", play.Show());
+        Assert.Equal(35, PlayerData.currentUser.gems);
+        Assert.Contains("Gems @(0,0) \"35\"", play.Show());
+    }
+}
