@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using TMPro;
 using UnityEngine;
@@ -10,6 +11,8 @@ public static partial class Scenes
 {
     static void Game()
     {
+        Set(Add<GameplayDebug>("GameplayDebug"), "debugCrozzleBoardJson",
+            Newtonsoft.Json.Linq.JArray.Parse(File.ReadAllText(Path.Combine(DataDir, "Valvirex", "en_GB", "Offline.json")))[0].ToString());
         var cam = MainCamera();
         cam.orthographicSize = 8;
         cam.gameObject.AddComponent<CameraBoardFitter>();
@@ -64,6 +67,7 @@ public static partial class Scenes
         Set(review, "closeButton", Button("ReviewClose", review.transform, "Close"));
         Ask(cam);
         LivesPanels();
+        MenuBar();
         ConnectionPanel();
     }
 

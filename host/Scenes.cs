@@ -57,6 +57,8 @@ public static partial class Scenes
         MainCamera();
         Add<EventManager>("EventManager");
         Add<LoginController>("LoginController").Login = Button("Login", null, "Login");
+        LoginExtras();
+        MenuBar();
         ConnectionPanel();
     }
 
@@ -87,6 +89,7 @@ public static partial class Scenes
         points.gameObject.AddComponent<PanelVisibilityController>();
         LevelSelect();
         LivesPanels();
+        MenuBar();
         ConnectionPanel();
     }
 

@@ -141,6 +141,7 @@ namespace UnityEngine
                 var animator = g.GetComponent<Animator>();
                 if (animator != null && animator.GetBool("OneWay")) parts.Add("open");
                 if (animator != null && animator.GetBool("Hide")) parts.Add("hidden");
+                if (animator != null && animator.GetBool("Active")) parts.Add("active");
                 if (parts.Count == 0) continue;
                 var name = counts[g.name] > 1 ? $"{g.name}#{seen[g.name]}" : g.name;
                 var p = g.transform.position;
