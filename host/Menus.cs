@@ -54,4 +54,22 @@ public static partial class Scenes
         var logo = Button("Logo", null, "Crozzles");
         logo.onClick.AddListener(logo.gameObject.AddComponent<DebugEnabler>().Tap);
     }
+
+    /// <summary>The Facebook connect button, shown to a player with no Facebook id.</summary>
+    static void FacebookConnect()
+    {
+        var button = Button("FacebookConnect", null, "Connect with Facebook");
+        var connect = button.gameObject.AddComponent<FBConnectButton>();
+        (connect.connect, connect.connectAnimator) = (button, button.gameObject.AddComponent<Animator>());
+        connect.buttonCanvasGroup = button.gameObject.AddComponent<CanvasGroup>();
+    }
+
+    static void InviteFriends()
+    {
+        var panel = Panel<InviteFriendsController>("InviteFriendsPanel");
+        Set(panel, "inviteButton", Button("Invite", panel.transform, "Invite"));
+        Set(panel, "closeButton", Button("InviteClose", panel.transform, "Close"));
+        Set(panel, "nativeShare", panel.gameObject.AddComponent<NativeShare>());
+        Button("InviteFriends", null, "Invite friends").onClick.AddListener(panel.OpenPanel);
+    }
 }

@@ -58,6 +58,7 @@ public static partial class Scenes
         Add<EventManager>("EventManager");
         Add<LoginController>("LoginController").Login = Button("Login", null, "Login");
         LoginExtras();
+        FacebookConnect();
         MenuBar();
         ConnectionPanel();
     }
@@ -89,6 +90,8 @@ public static partial class Scenes
         points.gameObject.AddComponent<PanelVisibilityController>();
         LevelSelect();
         LivesPanels();
+        FacebookConnect();
+        InviteFriends();
         MenuBar();
         ConnectionPanel();
     }
