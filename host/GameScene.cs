@@ -146,6 +146,7 @@ public static partial class Scenes
         Set(win, "downButton", Button("VoteDown", vote.transform, "Down"));
         Set(win, "closeVoteBubbleButton", Button("CloseVoteBubble", vote.transform, "Close"));
         Set(win, "nativeShare", win.gameObject.AddComponent<NativeShare>());
+        win.gameObject.AddComponent<AudioPlayer>();
     }
 
     static void LossPanel()

@@ -70,6 +70,8 @@ public static partial class Scenes
         Set(panel, "inviteButton", Button("Invite", panel.transform, "Invite"));
         Set(panel, "closeButton", Button("InviteClose", panel.transform, "Close"));
         Set(panel, "nativeShare", panel.gameObject.AddComponent<NativeShare>());
-        Button("InviteFriends", null, "Invite friends").onClick.AddListener(panel.OpenPanel);
+        var open = Text("InviteFriends", null, "Invite friends").gameObject.AddComponent<DelayedAction>();
+        open.Delay = 0.2f;
+        open.OnClick.AddListener(panel.OpenPanel);
     }
 }

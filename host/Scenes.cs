@@ -34,7 +34,10 @@ public static partial class Scenes
         Resources(Persistent<NoResourceLoader>("NoResourceLoader"));
         Persistent<MonoBehaviour>("FacebookManager", Type.GetType("Facebook.Unity.Example.FacebookManager, Game"));
         Persistent<AdManager>("AdManager");
+        var bundles = Persistent<AssetBundleLoader>("AssetBundleLoader");
+        (bundles.LoadAtStartup, bundles.AssetBundlePath) = (true, Path.Combine(DataDir, "Bundles", "Themes") + "\\");
         Text("LoadingText", null, "Loading").gameObject.AddComponent<LoadingText>();
+        Set(Add<RotationTweener>("LoadingSpinner"), "rotationPerSecond", new Vector3(0, 0, -180));
     }
 
     static T Persistent<T>(string name, Type type = null) where T : Component
@@ -92,6 +95,7 @@ public static partial class Scenes
         LivesPanels();
         FacebookConnect();
         InviteFriends();
+        Button("Back", null, "Back").onClick.AddListener(Add<ExitButton>("ExitButton").OnClick);
         MenuBar();
         ConnectionPanel();
     }
@@ -147,6 +151,9 @@ public static partial class Scenes
             pack.onPurchaseFailed.AddListener(purchaser.OnPurchaseFailed);
         }
         Obj("Freeze", null, typeof(Animator), typeof(Image)).AddComponent<IAPLoadingPanel>().GetComponent<Image>().raycastTarget = false;
+        var restore = Button("RestorePurchases", store.transform, "Restore purchases");
+        restore.gameObject.SetActive(false);
+        Set(store.gameObject.AddComponent<EnableOnIOS>(), "restoreButton", restore.gameObject);
     }
 
     /// <summary>The gem button that opens the store.</summary>
@@ -247,6 +254,8 @@ public static partial class Scenes
         {
             redEyes = Runtime.Prefab("RedEyes");
             redEyes.AddComponent<SpriteRenderer>().sprite = Sprite("RedEyes");
+            redEyes.AddComponent<MeshRenderer>();
+            redEyes.AddComponent<MeshRendererSortingOrder>().Order = 5;
         }
         var map = Runtime.Prefab("Map" + id);
         map.transform.position = new Vector3(0, (id - 1) * 12, 0);

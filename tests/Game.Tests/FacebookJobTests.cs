@@ -70,7 +70,7 @@ public class FacebookJobTests : IClassFixture<ServerFixture>, IDisposable
     public void InvitesShareTheInviteTextWithItsLinkAndTheAppInviteGoesToFacebook()
     {
         var play = SignedIn();
-        var output = play.Do("tap InviteFriends", "tap Invite");
+        var output = play.Do("tap InviteFriends", "wait 1", "tap Invite");
         Assert.Contains("InviteFriendsPanel @(0,0) open", play.Show());
         var invite = I2.Loc.LocalizationManager.GetTermTranslation("VALVIREX_INVITE_MESSAGE");
         Assert.Contains($"[share] text=\"{invite}https://tosto.re/valvirex\"", output);

@@ -74,7 +74,9 @@ public class GameJobTests : IClassFixture<ServerFixture>
         int shards = Enumerable.Range(1, 5).Count(i => play.Show().Contains($"Shard{i} @"));
         Assert.InRange(shards, 3, 5);
 
+        PlayerData.currentUser.shards = 8;
         var output = play.Do("tap Continue", "wait 2");
+        Assert.Equal((shards - 2, 16), (PlayerData.currentUser.shards, PlayerData.currentUser.gems));
         Assert.Contains("[analytics] level_finish", output);
         Assert.Contains("outcome=pass", output);
         var show = play.Show();

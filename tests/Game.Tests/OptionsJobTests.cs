@@ -88,8 +88,10 @@ public class OptionsJobTests : IClassFixture<ServerFixture>
         Assert.Equal("01-01-01", CrossSceneDataReceiver.LevelID.ToString());
         play.Do("key W", "wait 1");
         Assert.Contains("WinPanel @(0,0) open", play.Show());
+        CrossSceneDataReceiver.LevelID = new LevelID(1, 2, 1);
         play.Do("key L", "wait 1");
         Assert.Contains("LossPanel @(0,0) open", play.Show());
+        Assert.Contains("[analytics] crozzle_vote vote=1 current_level_id=01-02-01 crozzle_id=1001 outcome=fail", play.Do("tap LossVoteUp"));
     }
 }
 

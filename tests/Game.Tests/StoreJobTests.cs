@@ -88,6 +88,8 @@ public class StoreJobTests : IClassFixture<ServerFixture>
         play.Do("tap Reroll", "wait 1");
         Assert.Contains("Store @(0,0) open", play.Show());
 
+        GameObject.Find("GemPackSmall").GetComponent<IAPButton>().CompletePurchase("unpaid");
+        Assert.Contains("[analytics] iap_fail type=consumable.gempack.small amount=0.99 currency=EUR", play.Do("wait 2"));
         var token = Guid.NewGuid().ToString("N");
         ServerStandIn.MarkPaid(token);
         GameObject.Find("GemPackSmall").GetComponent<IAPButton>().CompletePurchase(token);

@@ -38,14 +38,13 @@ namespace UnityEngine
 
     public struct AnimatorStateInfo { }
 
-    /// <summary>Keeps its parameters; runs no states.</summary>
+    /// <summary>Keeps its parameters; runs no states, so a trigger stays set (GetBool reads it, as in Unity).</summary>
     public sealed class Animator : Behaviour
     {
         readonly Dictionary<string, bool> bools = new Dictionary<string, bool>();
-        readonly HashSet<string> triggers = new HashSet<string>();
         public void SetBool(string name, bool value) => bools[name] = value;
         public bool GetBool(string name) => bools.TryGetValue(name, out var v) && v;
-        public void SetTrigger(string name) => triggers.Add(name);
+        public void SetTrigger(string name) => bools[name] = true;
     }
 
     public abstract class StateMachineBehaviour : ScriptableObject
