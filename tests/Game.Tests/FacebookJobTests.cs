@@ -18,14 +18,6 @@ public class FacebookJobTests : IClassFixture<ServerFixture>, IDisposable
         return id;
     }
 
-    Play SignedIn()
-    {
-        Environment.SetEnvironmentVariable("ENGINE_DEVICE_ID", Guid.NewGuid().ToString("N"));
-        var play = new Play(url);
-        play.Do("tap Login", "wait 1");
-        return play;
-    }
-
     static Users.User ServerUser(string id)
     {
         Users.User user = null;
@@ -37,7 +29,7 @@ public class FacebookJobTests : IClassFixture<ServerFixture>, IDisposable
     public void ConnectLinksTheFacebookAccountToThePlayer()
     {
         var fb = NewFacebookAccount();
-        var play = SignedIn();
+        var play = Play.SignedIn(url);
         Assert.Contains("FacebookConnect @(0,0) \"Connect with Facebook\" button", play.Show());
         var output = play.Do("tap FacebookConnect", "wait 1");
         Assert.Contains($"[facebook] login {fb}", output);
@@ -55,10 +47,10 @@ public class FacebookJobTests : IClassFixture<ServerFixture>, IDisposable
     public void AFacebookIdOfAnotherAccountSignsInAsThatAccount()
     {
         var fb = NewFacebookAccount();
-        SignedIn().Do("tap FacebookConnect", "wait 1");
+        Play.SignedIn(url).Do("tap FacebookConnect", "wait 1");
         var owner = PlayerData.currentUser.user_id;
 
-        var play = SignedIn();
+        var play = Play.SignedIn(url);
         Assert.NotEqual(owner, PlayerPrefs.GetString("UserID"));
         play.Do("tap FacebookConnect", "wait 1");
         Assert.Equal(owner, PlayerPrefs.GetString("UserID"));
@@ -69,7 +61,7 @@ public class FacebookJobTests : IClassFixture<ServerFixture>, IDisposable
     [Fact]
     public void InvitesShareTheInviteTextWithItsLinkAndTheAppInviteGoesToFacebook()
     {
-        var play = SignedIn();
+        var play = Play.SignedIn(url);
         var output = play.Do("tap InviteFriends", "wait 1", "tap Invite");
         Assert.Contains("InviteFriendsPanel @(0,0) open", play.Show());
         var invite = I2.Loc.LocalizationManager.GetTermTranslation("VALVIREX_INVITE_MESSAGE");

@@ -11,9 +11,7 @@ public class MapJobTests : IClassFixture<ServerFixture>
     /// <summary>Signs a new device in online, records won sublevels on the server, then signs in again.</summary>
     Play Returning(params string[] wonLevels)
     {
-        Environment.SetEnvironmentVariable("ENGINE_DEVICE_ID", Guid.NewGuid().ToString("N"));
-        var first = new Play(url);
-        first.Do("tap Login", "wait 1");
+        var first = Play.SignedIn(url);
         var won = wonLevels.Select(l => new Games.GameRequest { crozzle_id = "1001", user_id = PlayerData.currentUser.user_id, score = 2, level_id = l }).ToList();
         Batches.Post(Batches.MakeList("", won), g => { }, (c, p, m) => Assert.Fail("games not recorded"));
         var play = new Play(url, first.DataDir);

@@ -23,6 +23,15 @@ public sealed class Play
         TypedInput.Start(Scenes.All);
     }
 
+    /// <summary>A new device that has signed in (online when web is the server's address).</summary>
+    public static Play SignedIn(string web)
+    {
+        Environment.SetEnvironmentVariable("ENGINE_DEVICE_ID", Guid.NewGuid().ToString("N"));
+        var play = new Play(web);
+        play.Do("tap Login", "wait 1");
+        return play;
+    }
+
     /// <summary>Carries out the command lines and returns what they printed.</summary>
     public string Do(params string[] commands)
     {

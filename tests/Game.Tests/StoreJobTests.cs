@@ -9,18 +9,10 @@ public class StoreJobTests : IClassFixture<ServerFixture>
     readonly string url;
     public StoreJobTests(ServerFixture server) => url = server.Url;
 
-    Play SignedIn(string web)
-    {
-        Environment.SetEnvironmentVariable("ENGINE_DEVICE_ID", Guid.NewGuid().ToString("N"));
-        var play = new Play(web);
-        play.Do("tap Login", "wait 1");
-        return play;
-    }
-
     [Fact]
     public void LivesComeBackEveryThirtyMinutesAndRefillForTenGemsOnTheServer()
     {
-        var play = SignedIn(url);
+        var play = Play.SignedIn(url);
         LivesController.Count = 3;
         LivesController.Timer = System.DateTime.UtcNow.AddMinutes(-31);
         play.Do("wait 1");
@@ -43,7 +35,7 @@ public class StoreJobTests : IClassFixture<ServerFixture>
     [Fact]
     public void RefillOfflineIsRecordedAndClosingThePanelInAGameEndsIt()
     {
-        var play = SignedIn(null);
+        var play = Play.SignedIn(null);
         LivesController.Count = 0;
         play.Do("tap Level1", "tap RefillLives", "wait 1");
         Assert.Equal((5, 5, -10), (LivesController.Count, PlayerData.currentUser.gems, GlobalController.LoadGemsUsedOffline()));
@@ -59,7 +51,7 @@ public class StoreJobTests : IClassFixture<ServerFixture>
     [Fact]
     public void TheGemButtonOpensTheStoreWhereBillingAnswersUnpaidAndCloseReleasesTheWaiters()
     {
-        var play = SignedIn(url);
+        var play = Play.SignedIn(url);
         GlobalController.UpdateUsedGemsOffline(2);
         play.Do("tap GemButton", "wait 1");
         var show = play.Show();
@@ -82,7 +74,7 @@ public class StoreJobTests : IClassFixture<ServerFixture>
     [Fact]
     public void APurchaseCompletedByTheTestSendsItsReceiptAndTheWaitingRerollGoesOn()
     {
-        var play = SignedIn(url);
+        var play = Play.SignedIn(url);
         play.Do("tap Level1", "tap Sublevel1");
         PlayerData.currentUser.gems = 0;
         play.Do("tap Reroll", "wait 1");
