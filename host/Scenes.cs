@@ -84,7 +84,7 @@ public static partial class Scenes
         var theme = Add<MapTheme>("MapTheme");
         theme.gameObject.AddComponent<MapMover>().cam = cam;
         theme.LootBoxView = LootBoxView(theme);
-        Add<PointerUI>("PointerUI").gameObject.AddComponent<SpriteRenderer>().sprite = Sprite("Pointer");
+        Add<PointerUI>("PointerUI", theme.transform).gameObject.AddComponent<SpriteRenderer>().sprite = Sprite("Pointer");
         var points = Add<PointsController>("Points");
         points.Lives = Text("Lives", points.transform);
         points.Gems = Text("Gems", points.transform);
@@ -166,7 +166,7 @@ public static partial class Scenes
         select.Animator = select.GetComponent<Animator>();
         select.Background = select.gameObject.AddComponent<ImageSpriteSwapper>();
         Swapper(select.Background, "Panel");
-        select.BackgroundText = Text("LevelNumber", select.transform).gameObject.AddComponent<TextColorSwapper>();
+        select.BackgroundText = Colours(Text("LevelNumber", select.transform));
         select.Stars = Enumerable.Range(1, 3).Select(i => Swapper(Add<ImageSpriteSwapper>("SublevelStar" + i, select.transform), "Star")).ToArray();
         select.Levels = Enumerable.Range(1, 3).Select(i => SelectButton("Sublevel" + i, select.transform)).ToArray();
         select.SubLevelPanel = Obj("Topics", select.transform);
@@ -189,6 +189,13 @@ public static partial class Scenes
         return swapper;
     }
 
+    static TextColorSwapper Colours(TMPro.TextMeshProUGUI text)
+    {
+        var swapper = text.gameObject.AddComponent<TextColorSwapper>();
+        (swapper.Active, swapper.Inactive, swapper.Locked) = (Color.white, new Color(0.8f, 0.8f, 0.8f), new Color(0.5f, 0.5f, 0.5f));
+        return swapper;
+    }
+
     static LevelSelectButton SelectButton(string name, Transform parent)
     {
         var b = Add<LevelSelectButton>(name, parent);
@@ -196,14 +203,14 @@ public static partial class Scenes
         b.background = b.GetComponent<Image>();
         Swapper(b.gameObject.AddComponent<ImageSpriteSwapper>(), "Button");
         b.text = Text(name + "Text", b.transform);
-        b.text.gameObject.AddComponent<TextColorSwapper>();
+        Colours(b.text);
         b.star = Add<Image>(name + "Star", b.transform);
         b.starBackground = Swapper(Add<ImageSpriteSwapper>(name + "StarBack", b.transform), "StarBack");
         b.blocked = Add<Image>(name + "Blocked", b.transform);
         b.blocked.sprite = Sprite("Lock");
         b.blocked.gameObject.SetActive(false);
         b.Ribbon = Text(name + "Ribbon", b.transform);
-        b.Ribbon.gameObject.AddComponent<TextColorSwapper>();
+        Colours(b.Ribbon);
         b.RibbonSpriteSwapper = Swapper(Add<ImageSpriteSwapper>(name + "RibbonBack", b.transform), "Ribbon");
         return b;
     }
@@ -228,7 +235,7 @@ public static partial class Scenes
             data.valvirex = Boards(l, "Reroll.json");
             return new RerollPair { Key = l, Value = data };
         }).ToList());
-        Set(loader, "themes", Enumerable.Range(1, 2).Select(id => new ThemePair { Key = id.ToString(), Value = Theme(id) }).ToList());
+        Set(loader, "themes", Enumerable.Range(1, 9).Select(id => new ThemePair { Key = id.ToString(), Value = Theme(id) }).ToList());
     }
 
     static readonly Dictionary<int, GameSkin> themes = new Dictionary<int, GameSkin>();
@@ -247,18 +254,18 @@ public static partial class Scenes
 
     static GameObject redEyes;
 
-    /// <summary>A map: child 0 holds its three levels (each with a collider), then its loot box.</summary>
+    /// <summary>A map taller than the camera's view: child 0 holds its three levels (each with a collider), then its loot box.</summary>
     static GameObject MapPrefab(int id)
     {
         if (!redEyes)
         {
             redEyes = Runtime.Prefab("RedEyes");
             redEyes.AddComponent<SpriteRenderer>().sprite = Sprite("RedEyes");
-            redEyes.AddComponent<MeshRenderer>();
+            redEyes.AddComponent<MeshRenderer>().sortingOrder = 5;
             redEyes.AddComponent<MeshRendererSortingOrder>().Order = 5;
         }
         var map = Runtime.Prefab("Map" + id);
-        map.transform.position = new Vector3(0, (id - 1) * 12, 0);
+        map.transform.position = new Vector3(0, (id - 1) * 42, 0);
         var mc = map.AddComponent<MapController>();
         mc.id = id;
         mc.RedEyesPrefab = redEyes;
@@ -271,7 +278,7 @@ public static partial class Scenes
         {
             int number = (id - 1) * 3 + level;
             var ui = Add<LevelUI>("Level" + number, levels.transform);
-            ui.transform.localPosition = new Vector3(level % 2 == 0 ? 2 : -2, level * 3 - 6, 0);
+            ui.transform.localPosition = new Vector3(level % 2 == 0 ? 2 : -2, level * 14 - 20, 0);
             ui.ID = new LevelID(id, level);
             ui.LevelNumber = number;
             ui.gameObject.AddComponent<SpriteRenderer>();

@@ -606,6 +606,7 @@ public class GlobalController : Singleton<GlobalController>
 		PlayerData.valvirex = LoadCached();
 		PlayerData.rerollValvirex = LoadCachedRerollValvirex();
 		OnBackPressed = Exit;
+		OverrideOnBackPressed = null;
 	}
 
 	public void Exit()
@@ -693,6 +694,7 @@ public class GlobalController : Singleton<GlobalController>
 		{
 			yield return null;
 		}
+		shouldUpdateCurrentUserGemsFromOffline = false;
 	}
 
     private bool ShouldUpdateUser()

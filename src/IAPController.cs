@@ -33,6 +33,7 @@ public class IAPController : PopupPanel
 	{
 		Singleton<EventManager>.Instance.Invoke(new HideUIPanelsEvent());
 		OpenPanel();
+		Singleton<GlobalController>.Instance.OverrideOnBackPressed = Close.onClick.Invoke;
 		// Opening the store forces online mode and syncs gems spent offline to the server.
 		Singleton<ServerAPI>.Instance.isOffline = false;
 		StartCoroutine(Singleton<GlobalController>.Instance.UpdateUserFromOffline());

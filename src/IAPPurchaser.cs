@@ -79,6 +79,7 @@ public class IAPPurchaser : MonoBehaviour
 
                 string storeId = product.definition.id.Replace("se.dortetix.valvirex.", string.Empty);
 				AnalyticsController.LogEventIapSuccess(storeId, (double)product.metadata.localizedPrice, product.metadata.isoCurrencyCode);
+				Singleton<EventManager>.Instance.Invoke<FreezeScreenEvent>(new FreezeScreenEvent(false));
 				Singleton<EventManager>.Instance.Invoke<PurchaseCompletedEvent>(new PurchaseCompletedEvent());
                 return;
             },
@@ -86,6 +87,7 @@ public class IAPPurchaser : MonoBehaviour
             {
 				string storeId = product.definition.id.Replace("se.dortetix.valvirex.", string.Empty);
 				AnalyticsController.LogEventIapFail(storeId, (double)product.metadata.localizedPrice, product.metadata.isoCurrencyCode, errorMessage);
+				Singleton<EventManager>.Instance.Invoke<FreezeScreenEvent>(new FreezeScreenEvent(false));
             }
         );
 	}
@@ -93,7 +95,7 @@ public class IAPPurchaser : MonoBehaviour
 	// Invoked when purchase is failed
 	public void OnPurchaseFailed(Product product, PurchaseFailureReason failureReason)
 	{
-		Singleton<EventManager>.Instance.Invoke<FreezeScreenEvent>(new FreezeScreenEvent(true));
+		Singleton<EventManager>.Instance.Invoke<FreezeScreenEvent>(new FreezeScreenEvent(false));
 
 		Singleton<EventManager>.Instance.Invoke<PurchaseFailedEvent>(new PurchaseFailedEvent());
 		

@@ -44,7 +44,7 @@ public class LevelSelectController : MonoBehaviour {
         // NOTE: this will make sure that the valvirex are always able to load
         foreach (var i in valvirex)
         {
-            LevelID id = new LevelID(new int[] { level.ID.map, level.ID.level, level.ID.sublevel + 1 });
+            LevelID id = new LevelID(new int[] { level.ID.map, level.ID.level, Array.IndexOf(valvirex, i) + 1 });
 
             if (i.Count == 0){
                 // Make sure it will not fetch the offlineValvirex in this function multiple times when valvirex.Count == 0
@@ -94,7 +94,7 @@ public class LevelSelectController : MonoBehaviour {
             Valvirex.API.UserProgress.Game gameLevel = PlayerData.progress.games.FirstOrDefault(game => { return new LevelID(game.level_id).Equals(level.ID.SetSubLevel(index+1)); });
 
             if(gameLevel != null){
-                var cachedCrozzle = PlayerData.pastValvirex[gameLevel.crozzle_id];
+                PlayerData.pastValvirex.TryGetValue(gameLevel.crozzle_id, out var cachedCrozzle);
                 
                 if(cachedCrozzle != null){
                     Stars[index].Set(int.Parse(gameLevel.stars) > 0);

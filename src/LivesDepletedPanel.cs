@@ -168,11 +168,15 @@ public class LivesDepletedPanel : PopupPanel
         {
             Singleton<EventManager>.Instance.Invoke<PostGameEvent>(new PostGameEvent(true, false));
         }
-        Singleton<PointsController>.Instance.Refresh();
+        if (Singleton<PointsController>.Instance != null)
+        {
+            Singleton<PointsController>.Instance.Refresh();
+        }
     }
 
     void OnLivesDepleted(LivesDepletedEvent e)
     {
         OpenPanel();
+        Singleton<GlobalController>.Instance.OverrideOnBackPressed = OnCloseButtonClick;
     }
 }

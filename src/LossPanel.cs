@@ -81,6 +81,7 @@ public class LossPanel : PopupPanel {
         AudioController.PlayMusic(gameLostClip);
 
         OpenPanel();
+        Singleton<GlobalController>.Instance.OverrideOnBackPressed = OnBackButtonClick;
 
         if (VotingShouldAppear()) {
 

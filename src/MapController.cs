@@ -178,9 +178,6 @@ public class MapController : MonoBehaviour {
             }
         }
 
-        // Cleared after the pass, so the win animation plays just once per return to the map.
-        CrossSceneDataReceiver.PlayerJustWonGame = false;
-
         // When the count reaches the number of levels on the player's latest map, the next map is
         // loaded and appended.
         if (CompletedLevels >= LevelCount && PlayerData.currentLevel.map == lastcompletedlevel.ID.map) {

@@ -88,6 +88,9 @@ public class MapTheme : Singleton<MapTheme> {
 
             mapController.SetLootBoxSelector();
         }
+
+        // Cleared after every map's pass, so the win animation plays just once per return to the map.
+        CrossSceneDataReceiver.PlayerJustWonGame = false;
     }
 
     public void OnLootBoxUIClick(LootBoxUI lootbox) {

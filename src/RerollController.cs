@@ -28,8 +28,10 @@ public class RerollController : MonoBehaviour
                 {
                     // Payment is sent without waiting; the reroll shows at once and gems update
                     // when the server replies.
-                    PayForReroll();
-                    Reroll(null);
+                    if (Reroll())
+                    {
+                        PayForReroll();
+                    }
                 }, () => {
                     Singleton<EventManager>.Instance.Invoke(new IAPRequestedEvent());
                     // Reroll waits for a purchase; both listeners are removed only by
@@ -70,19 +72,26 @@ public class RerollController : MonoBehaviour
 
     private void Reroll(PurchaseCompletedEvent e)
     {
-        levelSelectPanel.SetTrigger("Reroll");
+        Reroll();
+    }
 
+    private bool Reroll()
+    {
         LevelSelectController levelSelect = FindObjectOfType<LevelSelectController>();
         List<CrozzleBoard> rerollValvirex = GetRerollValvirex(levelSelect.IsHard());
+        if (rerollValvirex.Count < 3)
+        {
+            return false;
+        }
 
+        levelSelectPanel.SetTrigger("Reroll");
         StartCoroutine(UpdateViewWithReroll(levelSelect, rerollValvirex));
-        // Assumes three boards came back; an empty list from a short pool makes this index out of
-        // range.
         CrossSceneDataReceiver.CurrentOfferedTopics = new List<string>();
         for (var i = 0; i < 3; i++)
         {
             CrossSceneDataReceiver.CurrentOfferedTopics.Add(rerollValvirex[i].topic);
         }
+        return true;
     }
 
     private IEnumerator UpdateViewWithReroll(LevelSelectController levelSelect, List<CrozzleBoard> rerollValvirex)
@@ -96,12 +105,15 @@ public class RerollController : MonoBehaviour
 
     private void RerollOffline()
     {
+        if (!Reroll())
+        {
+            return;
+        }
         // Offline spend is cached locally and tracked as used gems so it can be synced later.
         PlayerData.currentUser.gems -= RerollPrice;
         GlobalController.UpdateUsedGemsOffline(RerollPrice);
         GlobalController.SaveCachedUser(PlayerData.currentUser);
         Singleton<PointsController>.Instance.Refresh();
-        Reroll(null);
     }
 
     private void PayForReroll()

@@ -111,7 +111,8 @@ sealed class Api
                 if (!Auth(auth, s[1], out u, out e)) return e;
                 if (b == null) return Err(400, "body required");
                 var pool = Strs(b["topic_ids_in_pool"]); bool hard = Bool(b["is_extra_hard"]);
-                return Boards(data.Boards.Where(x => x.Reroll && x.Locale == loc && x.Hard == hard && !pool.Contains(x.Tid.ToString())));
+                // From every topic of the puzzle set, one board each, not only the bundled reroll pool's.
+                return Boards(data.Boards.Where(x => x.Locale == loc && x.Hard == hard && !pool.Contains(x.Tid.ToString())).GroupBy(x => x.Tid).Select(t => t.First()));
             case "GET valvirex/*":
                 var one = data.Boards.FirstOrDefault(x => x.Id.ToString() == s[1]);
                 return one == null ? NotFound : (200, "{\"crozzle\":" + one.Json + "}");

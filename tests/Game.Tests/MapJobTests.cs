@@ -22,23 +22,52 @@ public class MapJobTests : IClassFixture<ServerFixture>
     static string[] Map1 => new[] { "01-01-01", "01-01-02", "01-01-03", "01-02-01", "01-02-02", "01-02-03", "01-03-01", "01-03-02", "01-03-03" };
 
     [Fact]
-    public void ALatestMapWithThreeStarsEverywhereAddsTheNextMapAndBackGoesToLogin()
+    public void ALatestMapWithThreeStarsEverywhereAddsTheNextMapWhereAWinReopensTheLevel()
     {
-        var play = Returning(Map1);
+        var play = Returning(Map1.Append("02-01-01").ToArray());
         var show = play.Show();
-        Assert.Contains("Level3 @(-2,3.5) [LevelGoldHard]", show);
-        Assert.Contains("Level4 @(-2,9.5) [LevelCurrent]", show);
-        Assert.Contains("Level5 @(2,12.5) [LevelLocked]", show);
-        Assert.Contains("PointerUI @(-2,9) [Pointer]", show);
-        play.Do("key Escape", "wait 1");
+        Assert.Contains("Level3 @(-2,-14) [LevelGoldHard]", show);
+        Assert.Contains("Level4 @(-2,0) [LevelCurrent]", show);
+        Assert.Contains("Level5 @(2,14) [LevelLocked]", show);
+        Assert.Contains("PointerUI @(-2,0) [Pointer]", show);
+        play.Do("drag Level4 -2 -12", "wait 1");
+        Assert.Contains("Level4 @(-2,-12.5) [LevelCurrent]", play.Show());
+        play.Do("drag Level4 -2 40", "wait 1");
+        Assert.Contains("Level4 @(-2,36) [LevelCurrent]", play.Show());
+
+        play.Do("tap Level4", "tap Sublevel2", "tap Topic1", "wait 1");
+        Board.Solve(play);
+        play.Do("wait 6", "tap Continue", "wait 2");
+        Assert.Contains("LevelSelect @(0,0) [PanelOff] open", play.Show());
+        Assert.Contains("LevelNumber @(0,0) \"4\"", play.Show());
+
+        // The level's last win opens no panel, and back on the map goes to Login at once.
+        play.Do("tap Sublevel3", "tap Topic1", "wait 1");
+        Board.Solve(play);
+        play.Do("wait 6", "tap Continue", "wait 2", "key Escape", "wait 1");
         Assert.StartsWith("scene: Login", play.Show());
+    }
+
+    [Fact]
+    public void ALevelWithNoPuzzlesOpensThePanelWhoseBackReloadsTheMap()
+    {
+        var play = Returning(Map1.Concat(Map1.Select(l => "02" + l.Substring(2))).ToArray());
+        Assert.Contains("Level7 @(-2,0) [LevelCurrent]", play.Show());
+        play.Do("tap Level7");
+        Assert.Contains("NoCrozzlePanel @(0,0) open", play.Show());
+        Assert.DoesNotContain("LevelSelect @(0,0) [PanelOff] open", play.Show());
+        play.Do("tap NoCrozzleBack", "wait 1");
+        var show = play.Show();
+        Assert.StartsWith("scene: Map", show);
+        Assert.DoesNotContain("NoCrozzlePanel @(0,0) open", show);
+        Assert.Contains("Level7 @(-2,0) [LevelCurrent]", show);
     }
 
     [Fact]
     public void AReachedLootBoxGivesThreeGemsOnceAndItsViewCloses()
     {
         var play = Returning(Map1.Take(6).ToArray());
-        Assert.Contains("LootBoxGlow @(3,16.5) [Glow]", play.Show());
+        Assert.Contains("LootBoxGlow @(3,-2.5) [Glow]", play.Show());
         var output = play.Do("tap LootBox1", "wait 1");
         Assert.Contains("[analytics] lootbox_opened lootbox_id=BOX-1-2-3 current_level_id=", output);
         Assert.Contains("LootBoxClose @(0,0) \"Close\" button", play.Show());
@@ -57,7 +86,14 @@ public class MapJobTests : IClassFixture<ServerFixture>
     public void RerollOnlineBuysTheBoosterOnTheServerAndOffersThreeOtherTopics()
     {
         var play = Returning();
+        PlayerData.rerollValvirex = PlayerData.rerollValvirex.Where(b => b.isHardCrozzle).ToList();
         var output = play.Do("tap Level1", "tap Sublevel1", "tap Reroll", "wait 1");
+        Assert.Contains("ConnectionPanel @(0,0) open", play.Show());
+        Assert.DoesNotContain("topic_reroll", output);
+        Assert.Contains("Gems @(0,0) \"15\"", play.Show());
+        Assert.Equal(21, PlayerData.rerollValvirex.Where(b => !b.isHardCrozzle).Select(b => b.topic_id).Distinct().Count());
+
+        output = play.Do("tap ConnectionClose", "tap Reroll", "wait 1");
         Assert.Contains("[analytics] topic_reroll", output);
         Assert.Contains("Gems @(0,0) \"14\"", play.Show());
         var offered = CrossSceneDataReceiver.CurrentRerollValvirex;
@@ -100,26 +136,12 @@ public class MapOfflineJobTests
         play = TopicsOfLevel1();
         var topics = play.Show().Split('\n').Where(l => l.StartsWith("Topic")).ToList();
         PlayerData.rerollValvirex = PlayerData.rerollValvirex.Where(b => b.isHardCrozzle).ToList();
-        play.Do("tap Reroll", "wait 1");
+        var output = play.Do("tap Reroll", "wait 1");
         Assert.Contains("ConnectionPanel @(0,0) open", play.Show());
         Assert.Equal(topics, play.Show().Split('\n').Where(l => l.StartsWith("Topic")).ToList());
-    }
-
-    [Fact]
-    public void ALevelWithNoPuzzlesOpensThePanelWhoseBackReloadsTheMap()
-    {
-        var play = new Play(null);
-        play.Do("tap Login", "wait 1");
-        var level = UnityEngine.GameObject.Find("Level1").GetComponent<LevelUI>();
-        foreach (var boards in level.ValvirexBoards) boards.Clear();
-        NoResourceLoader.Instance.OfflineValvirex["en_GB"].valvirex.RemoveAll(b => b.level_id == "01-01-01");
-        play.Do("tap Level1");
-        Assert.Contains("NoCrozzlePanel @(0,0) open", play.Show());
-        Assert.DoesNotContain("LevelSelect @(0,0) [PanelOff] open", play.Show());
-        play.Do("tap NoCrozzleBack", "wait 1");
-        var show = play.Show();
-        Assert.StartsWith("scene: Map", show);
-        Assert.DoesNotContain("NoCrozzlePanel @(0,0) open", show);
-        Assert.Contains("Level1 @(-2,9.5) [LevelCurrent]", show);
+        Assert.Contains("Reroll @(0,0) \"Reroll\" button", play.Show());
+        Assert.Contains("Gems @(0,0) \"15\"", play.Show());
+        Assert.Equal(0, GlobalController.LoadGemsUsedOffline());
+        Assert.DoesNotContain("topic_reroll", output);
     }
 }

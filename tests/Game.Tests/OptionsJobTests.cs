@@ -32,6 +32,10 @@ public class OptionsJobTests : IClassFixture<ServerFixture>
         Assert.Equal((0f, -80f), (Mixer("MusicVolume"), Mixer("SoundVolume")));
         Assert.Contains("MusicToggle @(0,0) \"Music\" toggle on", play.Show());
 
+        play = new Play(null, play.DataDir);
+        play.Do("tap Login", "wait 1");
+        Assert.Equal((0f, -80f), (Mixer("MusicVolume"), Mixer("SoundVolume")));
+
         play.Do("tap Option", "tap NextLanguage");
         Assert.Contains("Language @(0,0) \"SVENSKA\"", play.Show());
         var output = play.Do("tap Apply", "wait 1");
@@ -107,20 +111,5 @@ public class SettingsRulesTests
         Assert.Equal("Svenska", Settings.PrevLang());
         Assert.Equal("English", Settings.PrevLang());
         Assert.Equal("sv_SE", Settings.NextLang() == "Svenska" ? PlayerData.LongLocale : "");
-    }
-
-    [Fact]
-    public void TogglesAreKeptAndReadBackAfterARestart()
-    {
-        Engine.Start(() => { });
-        Settings.Initialize();
-        Assert.True(Settings.GetBoolSettings("Music"));
-        bool? heard = null;
-        Settings.SubscribeOnChange("Music", on => heard = on);
-        Settings.ToggleSettings("Music");
-        Assert.False(heard);
-        Settings.Initialize();
-        Assert.False(Settings.GetBoolSettings("Music"));
-        Assert.True(Settings.GetBoolSettings("Sound"));
     }
 }

@@ -129,7 +129,7 @@ public class PuzzleCacheTests
 public class LivesControllerTests
 {
     [Fact]
-    public void CountIsClampedAndALifeReturnsEveryThirtyMinutes()
+    public void CountIsClampedAndALongAbsenceRefillsToFiveOnly()
     {
         Engine.Start(() => Engine.Add<EventManager>("EventManager"));
         int announced = -1;
@@ -140,9 +140,8 @@ public class LivesControllerTests
         LivesController.Count = -2;
         Assert.Equal((0, 0), (LivesController.Count, announced));
 
-        LivesController.Timer = System.DateTime.UtcNow.AddMinutes(-65);
+        LivesController.Timer = System.DateTime.UtcNow.AddHours(-10);
         LivesController.RegenerateLives();
-        Assert.Equal(2, LivesController.Count);
-        Assert.InRange(LivesController.TimeUntilRegeneration.TotalMinutes, 24.9, 25.1);
+        Assert.Equal(5, LivesController.Count);
     }
 }

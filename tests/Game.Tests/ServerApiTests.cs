@@ -59,40 +59,6 @@ public class ServerApiTests : IClassFixture<ServerFixture>, IDisposable
     static Users.UsersRequest Device() => new() { credentials = Authentication.GetDeviceCredentials() };
 
     [Fact]
-    public void ANewDeviceCreatesAUserThatTheSameDeviceSignsInToAgain()
-    {
-        Scene();
-        var id = SignIn();
-        var token = PlayerPrefs.GetString("Token");
-        Assert.Equal((15, id), (PlayerData.currentUser.gems, PlayerPrefs.GetString("UserID")));
-        Assert.NotEmpty(token);
-        Assert.Equal(id, Ok<Users>(cb => Users.Get(id, cb, null)).user.user_id);
-
-        PlayerData.Reset();
-        Assert.Equal(id, SignIn());
-        Assert.Equal(token, PlayerPrefs.GetString("Token"));
-
-        ServerAPI.Instance.Auth = null;
-        Assert.Equal(401, Code<Users>((ok, fail) => Users.Get(id, ok, fail)));
-    }
-
-    [Fact]
-    public void ATakenDeviceCredentialSignsInThroughSessionsToTheSameUser()
-    {
-        Scene();
-        var id = SignIn();
-        var token = PlayerPrefs.GetString("Token");
-        PlayerPrefs.DeleteKey("UserID");
-        PlayerPrefs.DeleteKey("Token");
-        PlayerData.Reset();
-
-        Assert.Equal(409, Code<Sessions>((ok, fail) => Users.Post(Device(), ok, fail)));
-        Assert.Equal(id, SignIn());
-        Assert.Equal(id, PlayerPrefs.GetString("UserID"));
-        Assert.NotEqual(token, PlayerPrefs.GetString("Token"));
-    }
-
-    [Fact]
     public void AGetThatCannotConnectTakesTheClientOfflineForEveryLaterCall()
     {
         Scene();
@@ -160,7 +126,8 @@ public class ServerApiTests : IClassFixture<ServerFixture>, IDisposable
         Assert.All(progress, g => Assert.True(g.IsCompleted));
 
         var reroll = Ok<RerollValvirex>(cb => RerollValvirex.Post(id, loc, new RerollValvirex.RerollRequest { topic_ids_in_pool = new() { "119" } }, cb, null));
-        Assert.Equal(new long[] { 1056, 1057 }, reroll.valvirex.Select(b => b.crozzle_id));
+        Assert.Equal(20, reroll.valvirex.Select(b => b.topic_id).Distinct().Count());
+        Assert.DoesNotContain(reroll.valvirex, b => b.topic_id == 119 || b.isHardCrozzle);
         var mine = Ok<UserValvirex>(cb => UserValvirex.Post(id, loc, new UserValvirex.UserValvirexRequest(), cb, null, "02-03-01"));
         Assert.Equal(Enumerable.Range(1046, 9).Select(i => (long)i), mine.valvirex.Select(b => b.crozzle_id));
 

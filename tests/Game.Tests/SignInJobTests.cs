@@ -1,3 +1,5 @@
+using Newtonsoft.Json.Linq;
+using UnityEngine;
 using Valvirex.API;
 using Xunit;
 
@@ -17,6 +19,7 @@ public class SignInJobTests : IClassFixture<ServerFixture>
         Assert.Contains("[analytics] app_launch", play.Output);
         Assert.Contains("[facebook] init", play.Output);
         Assert.Contains("[facebook] activate app", play.Output);
+        Assert.Equal(("DefaultMusic", true), (AudioController.Instance.MusicSource.clip.name, AudioController.Instance.MusicSource.isPlaying));
     }
 
     [Fact]
@@ -28,8 +31,9 @@ public class SignInJobTests : IClassFixture<ServerFixture>
         var show = play.Show();
         Assert.StartsWith("scene: Map", show);
         Assert.Contains("Gems @(0,0) \"15\"", show);
-        Assert.Contains("Level1 @(-2,9.5) [LevelCurrent]", show);
-        Assert.Contains("Level2 @(2,12.5) [LevelLocked]", show);
+        Assert.Contains("Level1 @(-2,-6) [LevelCurrent]", show);
+        Assert.Contains("PointerUI @(-2,-6) [Pointer]", show);
+        Assert.Contains("Level2 @(2,8) [LevelLocked]", show);
         var user = PlayerData.currentUser.user_id;
         Assert.Contains($"[analytics] user id {user}", play.Output);
         foreach (var sub in new[] { "01-01-01", "01-01-02", "01-01-03" })
@@ -40,9 +44,15 @@ public class SignInJobTests : IClassFixture<ServerFixture>
         show = again.Show();
         Assert.Equal(user, PlayerData.currentUser.user_id);
         Assert.DoesNotContain("POST /api/v1/users ", again.Output);
-        Assert.Contains("Level1 @(-2,9.5) [LevelGold]", show);
-        Assert.Contains("Star3 @(-2,8.5) [StarGold]", show);
-        Assert.Contains("Level2 @(2,12.5) [LevelCurrent]", show);
+        Assert.Contains("Level1 @(-2,-12.5) [LevelGold]", show);
+        Assert.Contains("Star3 @(-2,-13.5) [StarGold]", show);
+        Assert.Contains("Level2 @(2,1.5) [LevelCurrent]", show);
+
+        // A level tapped while the past boards are still being read downloads its board.
+        PlayerData.pastValvirex.Clear();
+        again.Do("tap Level1", "wait 1");
+        Assert.Contains("LevelSelect @(0,0) [PanelLocked] open", again.Show());
+        Assert.Contains("Sublevel1Text @(0,0) \"BODY\"", again.Show());
         Environment.SetEnvironmentVariable("ENGINE_DEVICE_ID", null);
     }
 
@@ -54,7 +64,7 @@ public class SignInJobTests : IClassFixture<ServerFixture>
         var show = play.Show();
         Assert.StartsWith("scene: Map", show);
         Assert.Contains("Gems @(0,0) \"15\"", show);
-        Assert.Contains("Level1 @(-2,9.5) [LevelCurrent]", show);
+        Assert.Contains("Level1 @(-2,-6) [LevelCurrent]", show);
         Assert.True(ServerAPI.Instance.isOffline);
         Assert.Equal(54, PlayerData.valvirex.Count);
     }
@@ -71,6 +81,7 @@ public class LevelSelectJobTests
         Assert.Contains("LevelSelect @(0,0) [PanelOff] open", show);
         Assert.Contains("Sublevel1 @(0,0) [ButtonOn] button", show);
         Assert.Contains("Sublevel2 @(0,0) [ButtonLocked] button off", show);
+        Assert.Equal(Color.white, GameObject.Find("Sublevel1Text").GetComponent<TMPro.TextMeshProUGUI>().color);
 
         play.Do("tap Sublevel1");
         var topics = PlayerData.valvirex.Where(b => b.level_id == "01-01-01").ToList();
@@ -83,21 +94,21 @@ public class LevelSelectJobTests
         var pool = GlobalController.LoadCachedRerollValvirex().Select(b => b.crozzle_id).ToList();
         Assert.Contains(topics[0].crozzle_id, pool);
         Assert.Contains(topics[2].crozzle_id, pool);
-    }
-}
 
-public class NoLivesJobTests
-{
-    [Fact]
-    public void ALevelTappedWithNoLivesOpensTheLivesDepletedPanel()
-    {
-        var play = new Play(null);
-        play.Do("tap Login", "wait 1");
-        LivesController.Count = 0;
+        // A server with no boards for level 01-01: each sublevel takes the bundled boards of its own place.
+        var data = Path.Combine(play.DataDir, "server");
+        foreach (var f in Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "Data", "Valvirex"), "*.json", SearchOption.AllDirectories))
+        {
+            var to = Path.Combine(data, "Valvirex", Path.GetRelativePath(Path.Combine(AppContext.BaseDirectory, "Data", "Valvirex"), f));
+            Directory.CreateDirectory(Path.GetDirectoryName(to));
+            File.WriteAllText(to, new JArray(JArray.Parse(File.ReadAllText(f)).Where(b => !((string)b["lvl_id"] ?? "").StartsWith("01-01"))).ToString());
+        }
+        var server = ServerStandIn.Build(new[] { "--urls", "http://127.0.0.1:0" }, data);
+        server.StartAsync().GetAwaiter().GetResult();
+        play = Play.SignedIn(server.Urls.First());
         play.Do("tap Level1");
-        var show = play.Show();
-        Assert.Contains("LivesDepletedPanel @(0,0) open", show);
-        Assert.DoesNotContain("LevelSelect @(0,0) [PanelOff] open", show);
-        Assert.Matches("NextLife @\\(0,0\\) \"(29:5|30:00)", show);
+        var level = GameObject.Find("Level1").GetComponent<LevelUI>();
+        Assert.Equal(new[] { "01-01-01", "01-01-02", "01-01-03" }, level.ValvirexBoards.Select(l => l.Select(b => b.level_id).Distinct().Single()));
+        server.DisposeAsync().AsTask().GetAwaiter().GetResult();
     }
 }

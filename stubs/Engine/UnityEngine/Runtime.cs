@@ -91,7 +91,7 @@ namespace UnityEngine
 
         static void WakeComponent(Component c)
         {
-            if (!c.awoken) { c.awoken = true; Send(c, "Awake"); }
+            if (!c.awoken) { c.awoken = true; Send(c, "Awake"); if (c is AudioSource a && a.playOnAwake) a.Play(); }
             if (c is Behaviour b && b.enabled && !b.enabledState && c.gameObject.activeInHierarchy && !c.destroyed)
             {
                 b.enabledState = true;

@@ -1,5 +1,5 @@
 // Stand-in for the device's screen and keys: typed commands stand for taps, drags and keys, and `show`
-// prints what the screen shows (see DESIGN.md "Typed input").
+// prints what the screen shows (see the README, "Start").
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -86,12 +86,18 @@ namespace UnityEngine
             var data = new PointerEventData { position = ScreenPoint(g), enterEventCamera = Camera.main };
             Input.mousePosition = data.position;
             var toggle = g.GetComponent<Toggle>();
-            if (toggle != null && toggle.isActiveAndEnabled && toggle.IsInteractable()) { toggle.isOn = !toggle.isOn; return; }
+            if (toggle != null && toggle.isActiveAndEnabled && toggle.IsInteractable()) { Guard(() => toggle.isOn = !toggle.isOn); return; }
             var button = SelfAndParents(g).Select(o => o.GetComponent<Button>()).FirstOrDefault(b => b != null && b.isActiveAndEnabled && b.IsInteractable());
-            if (button != null) { button.Press(); return; }
+            if (button != null) { Guard(button.Press); return; }
             var target = SelfAndParents(g).FirstOrDefault(o => o.GetComponents<IPointerClickHandler>().Length > 0);
             if (target == null) { Console.WriteLine("nothing to tap"); return; }
-            foreach (var h in target.GetComponents<IPointerClickHandler>()) h.OnPointerClick(data);
+            foreach (var h in target.GetComponents<IPointerClickHandler>()) Guard(() => h.OnPointerClick(data));
+        }
+
+        /// <summary>As Unity's event system does, an exception in a handler is logged and the game goes on.</summary>
+        static void Guard(Action handler)
+        {
+            try { handler(); } catch (Exception e) { Runtime.LogException(e); }
         }
 
         static void Drag(GameObject g, float x, float y)
@@ -102,7 +108,7 @@ namespace UnityEngine
             var start = ScreenPoint(g);
             var data = new PointerEventData { position = start, enterEventCamera = Camera.main };
             Input.mousePosition = start;
-            foreach (var h in target.GetComponents<IBeginDragHandler>()) h.OnBeginDrag(data);
+            foreach (var h in target.GetComponents<IBeginDragHandler>()) Guard(() => h.OnBeginDrag(data));
             const int steps = 10;
             for (int i = 1; i <= steps; i++)
             {
@@ -111,10 +117,10 @@ namespace UnityEngine
                 var next = start + (end - start) * (i / (float)steps);
                 data = new PointerEventData { position = next, delta = next - data.position, enterEventCamera = cam };
                 Input.mousePosition = next;
-                foreach (var h in target.GetComponents<IDragHandler>()) h.OnDrag(data);
+                foreach (var h in target.GetComponents<IDragHandler>()) Guard(() => h.OnDrag(data));
                 Runtime.Frame();
             }
-            foreach (var h in target.GetComponents<IEndDragHandler>()) h.OnEndDrag(data);
+            foreach (var h in target.GetComponents<IEndDragHandler>()) Guard(() => h.OnEndDrag(data));
         }
 
         /// <summary>The screen: the scene's name, then a line for each active object that shows something.</summary>
