@@ -10,7 +10,5 @@ public interface IAuth
 
     bool CheckIfLocalUser();
 
-    string GetUserID();
-
     void SetAuth(ref UnityWebRequest request);
 }

@@ -15,32 +15,28 @@ public static class ServerStandIn
 
     /// <summary>Builds the app with its routes. Puzzles and the language sheet are read from
     /// dataDir, else SERVER_DATA_DIR, else the first src/Data found walking up from
-    /// AppContext.BaseDirectory, the content root, the current directory or this project's folder.</summary>
+    /// AppContext.BaseDirectory.</summary>
     public static WebApplication Build(string[] args, string dataDir = null)
     {
         var b = WebApplication.CreateBuilder(args ?? Array.Empty<string>());
         b.Logging.AddFilter("Microsoft.AspNetCore", LogLevel.Warning);
         var app = b.Build();
-        var api = new Api(dataDir ?? FindDataDir(b.Environment.ContentRootPath));
+        var api = new Api(dataDir ?? FindDataDir());
         ((IApplicationBuilder)app).Run(api.Handle);
         return app;
     }
 
-    public static string FindDataDir(string contentRoot = null)
+    static string FindDataDir()
     {
         var env = Environment.GetEnvironmentVariable("SERVER_DATA_DIR");
         if (!string.IsNullOrEmpty(env)) return env;
-        foreach (var start in new[] { AppContext.BaseDirectory, contentRoot, Directory.GetCurrentDirectory(), ProjectDir })
-            for (var d = start == null ? null : new DirectoryInfo(start); d != null; d = d.Parent)
-            {
-                var p = Path.Combine(d.FullName, "src", "Data");
-                if (Directory.Exists(Path.Combine(p, "Valvirex"))) return p;
-            }
+        for (var d = new DirectoryInfo(AppContext.BaseDirectory); d != null; d = d.Parent)
+        {
+            var p = Path.Combine(d.FullName, "src", "Data");
+            if (Directory.Exists(Path.Combine(p, "Valvirex"))) return p;
+        }
         throw new DirectoryNotFoundException("src/Data not found; set SERVER_DATA_DIR");
     }
-
-    static string ProjectDir => typeof(ServerStandIn).Assembly.GetCustomAttributes(typeof(System.Reflection.AssemblyMetadataAttribute), false)
-        .Cast<System.Reflection.AssemblyMetadataAttribute>().FirstOrDefault(a => a.Key == "ProjectDir")?.Value;
 
     public static void Main(string[] args) => Build(args).Run();
 }

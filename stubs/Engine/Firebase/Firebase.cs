@@ -29,7 +29,7 @@ namespace Firebase.Analytics
 
 namespace Firebase.Messaging
 {
-    public sealed class TokenReceivedEventArgs : EventArgs { public string Token { get; } }
+    public sealed class TokenReceivedEventArgs : EventArgs { }
     public sealed class MessageReceivedEventArgs : EventArgs { }
 
 #pragma warning disable CS0067 // raised by the real service only

@@ -6,7 +6,7 @@ using UnityEngine.Events;
 
 namespace UnityEngine.Purchasing
 {
-    public enum PurchaseFailureReason { PurchasingUnavailable, ExistingPurchasePending, ProductUnavailable, SignatureInvalid, UserCancelled, PaymentDeclined, DuplicateTransaction, Unknown }
+    public enum PurchaseFailureReason { PaymentDeclined = 5 }
 
     public class ProductDefinition { public string id { get; internal set; } }
     public class ProductMetadata

@@ -12,7 +12,6 @@ namespace UnityEngine
     public sealed class Camera : Behaviour
     {
         public float orthographicSize { get; set; } = 5f;
-        public bool orthographic { get; set; } = true;
         float? aspectField;
         public float aspect { get => aspectField ?? (float)Screen.width / Screen.height; set => aspectField = value; }
         public RenderTexture targetTexture { get; set; }
@@ -70,7 +69,6 @@ namespace UnityEngine
         public float time { get; set; }
         public bool isPlaying { get; private set; }
         public void Play() { isPlaying = clip != null; time = 0; }
-        public void Stop() => isPlaying = false;
         public void PlayOneShot(AudioClip c) { }
     }
 
@@ -132,7 +130,6 @@ namespace UnityEngine
 
     public class Renderer : Component
     {
-        public bool enabled { get; set; } = true;
         public int sortingLayerID { get; set; }
         public int sortingOrder { get; set; }
     }
@@ -185,7 +182,6 @@ namespace UnityEngine
             error = r.error;
         }
         public override bool keepWaiting => false;
-        public bool isDone => true;
         public string text { get; }
         public int bytesDownloaded { get; }
         public string error { get; }

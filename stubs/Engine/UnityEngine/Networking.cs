@@ -25,7 +25,7 @@ namespace UnityEngine.Networking
         public string text => Encoding.UTF8.GetString(data);
     }
 
-    public sealed class UnityWebRequest : IDisposable
+    public sealed class UnityWebRequest
     {
         static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(10) };
         readonly Dictionary<string, string> headers = new Dictionary<string, string>();
@@ -41,13 +41,7 @@ namespace UnityEngine.Networking
         public UnityWebRequest(string url, string method) { this.url = url; this.method = method; }
         public static UnityWebRequest Get(string uri) => new UnityWebRequest(uri, "GET");
         public static UnityWebRequest Delete(string uri) => new UnityWebRequest(uri, "DELETE");
-        public static UnityWebRequest Post(string uri, string postData)
-        {
-            var r = new UnityWebRequest(uri, "POST");
-            if (!string.IsNullOrEmpty(postData))
-                r.uploadHandler = new UploadHandlerRaw(Encoding.UTF8.GetBytes(Uri.EscapeDataString(postData))) { contentType = "application/x-www-form-urlencoded" };
-            return r;
-        }
+        public static UnityWebRequest Post(string uri, string postData) => new UnityWebRequest(uri, "POST");
         public static UnityWebRequest Put(string uri, byte[] bodyData) =>
             new UnityWebRequest(uri, "PUT") { uploadHandler = new UploadHandlerRaw(bodyData) };
 
@@ -91,6 +85,5 @@ namespace UnityEngine.Networking
             return op;
         }
 
-        public void Dispose() { }
     }
 }
