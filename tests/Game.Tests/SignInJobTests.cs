@@ -96,10 +96,10 @@ public class LevelSelectJobTests
         Assert.Contains(topics[2].crozzle_id, pool);
 
         // A server with no boards for level 01-01: each sublevel takes the bundled boards of its own place.
-        var data = Path.Combine(play.DataDir, "server");
-        foreach (var f in Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "Data", "Valvirex"), "*.json", SearchOption.AllDirectories))
+        var (bundled, data) = (Path.Combine(AppContext.BaseDirectory, "Data", "Valvirex"), Path.Combine(play.DataDir, "server"));
+        foreach (var f in Directory.GetFiles(bundled, "*.json", SearchOption.AllDirectories))
         {
-            var to = Path.Combine(data, "Valvirex", Path.GetRelativePath(Path.Combine(AppContext.BaseDirectory, "Data", "Valvirex"), f));
+            var to = Path.Combine(data, "Valvirex", Path.GetRelativePath(bundled, f));
             Directory.CreateDirectory(Path.GetDirectoryName(to));
             File.WriteAllText(to, new JArray(JArray.Parse(File.ReadAllText(f)).Where(b => !((string)b["lvl_id"] ?? "").StartsWith("01-01"))).ToString());
         }
