@@ -9,6 +9,7 @@ public class AssetBundleLoader : Singleton<AssetBundleLoader>
     //Spawn theme packs afterwards 1-9
     public string AssetBundlePath = "Bundles\\Themes\\";
     public Dictionary<int, AssetBundle> Bundles = new Dictionary<int, AssetBundle>();
+    private HashSet<int> loading = new HashSet<int>();
 
     private void Start()
     {
@@ -44,6 +45,20 @@ public class AssetBundleLoader : Singleton<AssetBundleLoader>
 
     public IEnumerator LoadBundles(int id, UnityAction<AssetBundle> callback = null)
     {
+        // A bundle that is already loading is waited for and handed on, not loaded a second time.
+        if (!loading.Add(id))
+        {
+            while (!Bundles.ContainsKey(id))
+            {
+                yield return null;
+            }
+            if (callback != null)
+            {
+                callback.Invoke(Bundles[id]);
+            }
+            yield break;
+        }
+
         var op = AssetBundle.LoadFromFileAsync(AssetBundlePath + "_" + id);
 
         while (!op.isDone)

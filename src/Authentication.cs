@@ -105,6 +105,12 @@ public class Authentication : IAuth
             {
                 action.Invoke();
             }
+            else if (errorCode != 409)
+            {
+                // Any other refusal goes on offline, where Login falls back to the local user.
+                Singleton<ServerAPI>.Instance.isOffline = true;
+                action.Invoke();
+            }
         });
     }
 
@@ -171,6 +177,11 @@ public class Authentication : IAuth
             {
                 LoginLocalAndUpdateFacebook(action);
             }
+            else
+            {
+                Singleton<ServerAPI>.Instance.isOffline = true;
+                action.Invoke();
+            }
         });
     }
 
@@ -220,10 +231,13 @@ public class Authentication : IAuth
                 }, (errorCode, param, errorMessage) =>
                 {
                     Debug.Log(errorMessage);
+                    action.Invoke();
                 });
         }, (errorCode, param, errorMessage) => 
         {
             Debug.Log(errorMessage);
+            Singleton<ServerAPI>.Instance.isOffline = true;
+            action.Invoke();
         });
     }
     public string GetUserID()

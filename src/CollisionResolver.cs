@@ -240,7 +240,7 @@ public class CollisionResolver : MonoBehaviour {
 
     /// <summary>
     /// Moves the group toward the origin in steps until it is inside the limit radius or would
-    /// collide, then settles on the last position that was free of overlaps.
+    /// collide; on a collision it settles on the last position that was free of overlaps.
     /// </summary>
     private void ResolveLimits(TileGroup tileGroup) {
         var withinLimitsDestinationPosition = tileGroup.DestinationPosition;
@@ -252,7 +252,9 @@ public class CollisionResolver : MonoBehaviour {
             tileGroup.DestinationPosition += outOfLimitsDirection * step;
         }
 
-        tileGroup.DestinationPosition = withinLimitsDestinationPosition;
+        if (FindCollisions(tileGroup).Count != 0) {
+            tileGroup.DestinationPosition = withinLimitsDestinationPosition;
+        }
         tileGroup.MoveSmoothly();
     }
 

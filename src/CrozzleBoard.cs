@@ -60,11 +60,7 @@ public class CrozzleBoard : JsonSerializable<CrozzleBoard>, IComparable<CrozzleB
         return crozzle_id == crozzleBoard.crozzle_id;
     }
 
-    /// <summary>
-    /// Hashes the topic while Equals compares crozzle_id, so equal boards with different topics
-    /// hash differently.
-    /// </summary>
     public override int GetHashCode() {
-        return topic.GetHashCode();
+        return crozzle_id.GetHashCode();
     }
 }

@@ -113,11 +113,10 @@ public class FBConnectButton : MonoBehaviour
 			PlayerPrefs.SetString("FacebookId", facebookId);
 			PlayerPrefs.Save();
 		}, (errorCode, param, errorMessage) => {
-			// On 409 all local prefs are wiped and a session is started from the Facebook login,
-			// replacing the local account.
+			// On 409 a session is started from the Facebook login; once it succeeds all local prefs
+			// are wiped and it replaces the local account.
 			if (errorCode == 409)
 			{
-				PlayerPrefs.DeleteAll();
 				StartNewSession();
 			}
 		});
@@ -137,6 +136,7 @@ public class FBConnectButton : MonoBehaviour
 			}
 		};
 		Sessions.Post(fbCredentials, (response) => {
+			PlayerPrefs.DeleteAll();
 			userID = response.session.user.user_id;
 			token = response.session.token;
 			PlayerPrefs.SetString("UserID", userID);

@@ -10,8 +10,9 @@ public class GameObjectEnableOnDebug : MonoBehaviour
 
     private void OnEnable()
     {
-        // Subscribing in OnEnable but unsubscribing only on destroy means an object hidden and
-        // re-enabled adds the same listener again.
+        // Kept while hidden, so that turning debug on shows the object again; removed first so a
+        // re-enable does not add it twice.
+        DebugEnabler.OnDebugChange.RemoveListener(SetActive);
         DebugEnabler.OnDebugChange.AddListener(SetActive);
     }
 

@@ -140,13 +140,12 @@ public class GlobalController : Singleton<GlobalController>
 		}
 		else
 		{
-			// Incremented before the request and decremented in its callback;
-			// WaitForAllProgressCrozzle polls this counter, so a callback that never fires leaves
-			// the wait running.
+			// Incremented before the request and decremented in its callback, which also comes
+			// with no board when neither the server nor the local data has it.
 			DownloadingInProgress++;
 			Valvirex.API.Valvirex.Get(crozzleID.ToString(), delegate (Valvirex.API.Valvirex arg0)
 			{
-				if (!PlayerData.pastValvirex.ContainsKey(arg0.crozzle.crozzle_id.ToString()))
+				if (arg0.crozzle != null && !PlayerData.pastValvirex.ContainsKey(arg0.crozzle.crozzle_id.ToString()))
 				{
 					PlayerData.pastValvirex.Add(arg0.crozzle.crozzle_id.ToString(), arg0.crozzle);
 				}
@@ -417,7 +416,7 @@ public class GlobalController : Singleton<GlobalController>
 		{
 
 			// With nothing stored, falls back to the bundled reroll set for the current locale.
-			return NoResourceLoader.Instance.RerollValvirex[PlayerData.LongLocale].valvirex;
+			return new List<CrozzleBoard>(NoResourceLoader.Instance.RerollValvirex[PlayerData.LongLocale].valvirex);
 		}
 
 	}
@@ -525,8 +524,8 @@ public class GlobalController : Singleton<GlobalController>
 		// Applies the same 10-to-1 rollover to the in-memory user so the UI balance matches.
 		if(PlayerData.currentUser.shards >= 10)
         {
+			PlayerData.currentUser.gems += PlayerData.currentUser.shards / 10;
 			PlayerData.currentUser.shards %= 10;
-			PlayerData.currentUser.gems++;
 
 		}
 	}
@@ -699,8 +698,8 @@ public class GlobalController : Singleton<GlobalController>
 
     private bool ShouldUpdateUser()
     {
-        // A negative gem delta or any leftover shards means there is offline change to send.
-        return LoadGemsUsedOffline() < 0 || LoadShardsOffline() > 0;
+        // A gem delta either way or any leftover shards means there is offline change to send.
+        return LoadGemsUsedOffline() != 0 || LoadShardsOffline() > 0;
     }
 
     private void ResetOfflineData()

@@ -5,7 +5,7 @@ public class LevelUIStarContainer : MonoBehaviour
 {
     public List<Sprite> EmptyStars;
     public List<Sprite> GoldStars;
-    public List<SpriteRenderer> Stars = new List<SpriteRenderer>(3);
+    public List<SpriteRenderer> Stars = new List<SpriteRenderer>(new SpriteRenderer[3]);
 
     void OnValidate()
     {

@@ -8,7 +8,7 @@ using UnityEngine.SceneManagement;
 /// </summary>
 public class LoadingController : Singleton<LoadingController> {
     private static readonly string DefaultScene = SceneName.Login;
-    private const float NotLoaded = 0f;
+    private const float NotLoaded = 0.9f;
 
     private string requestedScene;
     private IEnumerator requestedJob;

@@ -55,7 +55,6 @@ public class LootBoxUI : MonoBehaviour, IPointerClickHandler
 					Singleton<MapTheme>.Instance.OnLootBoxUIClick(this);
                     GivePlayerGems(3);
                     Used = true;
-                    SaveOpenedLootBox();
                     AnalyticsController.LogEventLootBoxOpened(LootBoxID);
                     
 				}
@@ -101,6 +100,8 @@ public class LootBoxUI : MonoBehaviour, IPointerClickHandler
             Users.Put(id, getGemsRequest, user =>
             {
                 PlayerData.currentUser.gems += input_gems;
+                // The box is saved as opened only once its gems are granted.
+                SaveOpenedLootBox();
                 return;
             },
             (errorCode, param, errorMessage) =>
@@ -109,6 +110,7 @@ public class LootBoxUI : MonoBehaviour, IPointerClickHandler
                 {
                     Debug.Log("Error getting gems from backend");
                 }
+                Used = false;
             });
         }
     }

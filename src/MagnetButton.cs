@@ -66,15 +66,20 @@ public class MagnetButton : MonoBehaviour, IPointerClickHandler {
     }
 
     private void UseMagnet(PurchaseCompletedEvent e) {
+            if(e != null) {
+                StopWaitingOnPurchase(null);
+            }
             PayForUsage();
             Singleton<EventManager>.Instance.Invoke(new MagnetUsedEvent());
     }
 
     private void UseMagnedOffline() {
         StartCoroutine(DelayNextUsage());
-        PlayerData.currentUser.gems -= MagnetPrice;
-        GlobalController.UpdateUsedGemsOffline(MagnetPrice);
-        GlobalController.SaveCachedUser(PlayerData.currentUser);
+        if(PlayerData.currentUser != null) {
+            PlayerData.currentUser.gems -= MagnetPrice;
+            GlobalController.UpdateUsedGemsOffline(MagnetPrice);
+            GlobalController.SaveCachedUser(PlayerData.currentUser);
+        }
         Singleton<EventManager>.Instance.Invoke(new MagnetUsedEvent());
     }
 

@@ -72,7 +72,7 @@ public class MapMover : MonoBehaviour
             }
             else if (deltaY < -.001f)
             {
-                deltaY -= (-1f) * (deltaY / 15f);
+                deltaY += (-1f) * (deltaY / 15f);
             }
 
             // Values within 0.001 of zero snap to zero, which ends the glide.

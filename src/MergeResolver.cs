@@ -35,7 +35,9 @@ public class MergeResolver : MonoBehaviour {
         var tileGroup = Singleton<BoardController>.Instance.TileGroups[index];
         var otherTileGroup = FindMatchingTileGroup(tileGroup);
 
-        MoveTogetherAndMerge(tileGroup, otherTileGroup);
+        if (otherTileGroup != null) {
+            MoveTogetherAndMerge(tileGroup, otherTileGroup);
+        }
     }
 
     private TileGroup FindMatchingTileGroup(TileGroup tileGroup) {

@@ -34,7 +34,6 @@ public class MovesLeftCounter : Singleton<MovesLeftCounter> {
 
     private void UpdateCounter() {
         text.text = MovesLeft.ToString();
-        animator.SetTrigger(InvalidMoveAnimatorTriggerName);
     }
 
     private void UpdateBar() {
@@ -67,6 +66,7 @@ public class MovesLeftCounter : Singleton<MovesLeftCounter> {
             AudioController.PlaySound(invalidMoveClip);
             MovesLeft--;
             UpdateCounter();
+            animator.SetTrigger(InvalidMoveAnimatorTriggerName);
             UpdateBar();
             CheckLossConditions();
         }

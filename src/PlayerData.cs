@@ -35,7 +35,7 @@ public static class PlayerData
                     return "en_GB";
                 case "en-CA":
                     return "en_CA";
-                case "en_AU":
+                case "en-AU":
                     return "en_AU";
                 case "en-US":
                     return "en_US";

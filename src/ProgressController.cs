@@ -66,13 +66,13 @@ public class ProgressController : MonoBehaviour {
                 var cachedProgress = GlobalController.LoadCachedProgress();
 
                 // Cached entries are keyed by the crozzle ID and level ID together. An existing
-                // entry is replaced only when the score differs, which avoids an unneeded save.
+                // entry is replaced only by a higher score, so the best one is kept.
                 if (cachedProgress.games.Exists(c => (c.crozzle_id == request.crozzle_id && c.level_id == request.level_id))) {
                     var cachedGame =
                         cachedProgress.games.Find(c =>
                             (c.crozzle_id == request.crozzle_id && c.level_id == request.level_id));
 
-                    if (!cachedGame.score.Equals(request.score.ToString())) {
+                    if (int.Parse(cachedGame.score) < request.score) {
                         cachedProgress.games.RemoveAll(c =>
                             (c.crozzle_id == request.crozzle_id && c.level_id == request.level_id));
                         cachedProgress.games.Add(new UserProgress.Game() {

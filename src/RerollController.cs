@@ -34,8 +34,8 @@ public class RerollController : MonoBehaviour
                     }
                 }, () => {
                     Singleton<EventManager>.Instance.Invoke(new IAPRequestedEvent());
-                    // Reroll waits for a purchase; both listeners are removed only by
-                    // StopWaitingOnPurchase.
+                    // Reroll waits for a purchase; both listeners are removed when it completes or
+                    // fails.
                     Singleton<EventManager>.Instance.AddListener<PurchaseCompletedEvent>(Reroll);
                     Singleton<EventManager>.Instance.AddListener<PurchaseFailedEvent>(StopWaitingOnPurchase);
                 });
@@ -72,6 +72,7 @@ public class RerollController : MonoBehaviour
 
     private void Reroll(PurchaseCompletedEvent e)
     {
+        StopWaitingOnPurchase(null);
         Reroll();
     }
 
@@ -110,10 +111,13 @@ public class RerollController : MonoBehaviour
             return;
         }
         // Offline spend is cached locally and tracked as used gems so it can be synced later.
-        PlayerData.currentUser.gems -= RerollPrice;
-        GlobalController.UpdateUsedGemsOffline(RerollPrice);
-        GlobalController.SaveCachedUser(PlayerData.currentUser);
-        Singleton<PointsController>.Instance.Refresh();
+        if (PlayerData.currentUser != null)
+        {
+            PlayerData.currentUser.gems -= RerollPrice;
+            GlobalController.UpdateUsedGemsOffline(RerollPrice);
+            GlobalController.SaveCachedUser(PlayerData.currentUser);
+            Singleton<PointsController>.Instance.Refresh();
+        }
     }
 
     private void PayForReroll()
@@ -211,6 +215,11 @@ public class RerollController : MonoBehaviour
 
     private void GetMoreRerollValvirex(bool isHard, List<CrozzleBoard> rerollValvirex)
     {
+        // The pool is topped up for a user; with none signed in there is no id to ask for.
+        if (PlayerData.currentUser == null)
+        {
+            return;
+        }
         string userId = PlayerData.currentUser.user_id;
         string locale = PlayerData.LongLocale;
         var request = new RerollValvirex.RerollRequest

@@ -46,10 +46,8 @@ public static class Settings
         {
             Initialize();
         }
-        else
-        {
-            BoolSettings[name] = !BoolSettings[name];
-        }
+
+        BoolSettings[name] = !BoolSettings[name];
 
         PlayerPrefs.SetInt(name, BoolSettings[name] ? 1 : 0);
         PlayerPrefs.Save();
@@ -94,7 +92,7 @@ public static class Settings
 
     public static float GetVolume(int percent)
     {
-        return Mathf.Lerp(-80, 0, percent);
+        return Mathf.Lerp(-80, 0, percent / 100f);
     }
 
     #region Language

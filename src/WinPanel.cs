@@ -9,6 +9,7 @@ using UnityEngine.UI;
 /// </summary>
 public class WinPanel : PopupPanel {
     private bool votingDidAppear;
+    private bool movedToNextPage;
     public const string NEXT_VOTING_POPUOP_LEVEL = "NextVotingPopupLevel";
     private const string LastSublevelPopupKey = "LastSublevelPopup";
     [SerializeField]
@@ -72,6 +73,11 @@ public class WinPanel : PopupPanel {
 
     private IEnumerator MoveToNextPageDelay(int delay) {
         yield return new WaitForSeconds(delay);
+        // A bubble closed before the scheduled delay has already moved on; the later call does not.
+        if (movedToNextPage) {
+            yield break;
+        }
+        movedToNextPage = true;
         CloseVoteBubbleButton();
         crozzyChat.SetActive(false);
         NextPage(this);

@@ -169,7 +169,7 @@ sealed class Api
             case "GET tests/*":
                 var t = Tests(s[1]);
                 return t.Length == 0 ? NotFound : (200, J(new { tests = t }));
-            case "GET countries": return (200, J(new { name = "United Kingdom", code = "GB" }));
+            case "GET countries": return (200, J(new { countries = new[] { new { name = "United Kingdom", code = "GB" } } }));
             case "GET locales":
                 return (200, J(new { locales = new[] { new { name = "English", code = "en_GB" }, new { name = "Svenska", code = "sv_SE" } } }));
             case "GET localizations/*":

@@ -189,6 +189,14 @@ public class GameJobTests : IClassFixture<ServerFixture>
         Assert.Single(GlobalController.LoadPlayedOnOfflineMode());
         Assert.Equal((-1, shards), (GlobalController.LoadGemsUsedOffline(), GlobalController.LoadShardsOffline()));
 
+        // Replayed and lost offline, the board keeps its winning score in the cached progress.
+        var won = Assert.Single(GlobalController.LoadCachedProgress().games).score;
+        play.Do("tap Level1", "tap Sublevel1", "wait 1");
+        for (int i = 0; i < 7; i++) InvalidMove(play);
+        play.Do("tap NoThanks", "wait 1", "key Escape", "wait 2");
+        Assert.Equal(2, GlobalController.LoadPlayedOnOfflineMode().Count);
+        Assert.Equal(won, Assert.Single(GlobalController.LoadCachedProgress().games).score);
+
         var online = new Play(url, play.DataDir);
         var output = online.Do("tap Login", "wait 1");
         Assert.Contains("games_multi", output);

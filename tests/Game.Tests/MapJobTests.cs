@@ -30,6 +30,8 @@ public class MapJobTests : IClassFixture<ServerFixture>
         Assert.Contains("Level4 @(-2,0) [LevelCurrent]", show);
         Assert.Contains("Level5 @(2,14) [LevelLocked]", show);
         Assert.Contains("PointerUI @(-2,0) [Pointer]", show);
+        play.Do("drag Level4 -2 -2", "wait 3");
+        Assert.Contains("Level4 @(-2,-2.4) [LevelCurrent]", play.Show());
         play.Do("drag Level4 -2 -12", "wait 1");
         Assert.Contains("Level4 @(-2,-12.5) [LevelCurrent]", play.Show());
         play.Do("drag Level4 -2 40", "wait 1");

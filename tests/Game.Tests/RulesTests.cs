@@ -78,9 +78,9 @@ public class OfflineCountersTests
         Assert.Equal(2, GlobalController.LoadShardsOffline());
         Assert.Equal(-1, GlobalController.LoadGemsUsedOffline());
 
-        PlayerData.currentUser.shards = 12;
+        PlayerData.currentUser.shards = 22;
         GlobalController.UpdateShardsOffline(1);
-        Assert.Equal((2, 5), (PlayerData.currentUser.shards, PlayerData.currentUser.gems));
+        Assert.Equal((2, 6), (PlayerData.currentUser.shards, PlayerData.currentUser.gems));
     }
 }
 

@@ -101,7 +101,7 @@ public class ServerApiTests : IClassFixture<ServerFixture>, IDisposable
         var ab = Ok<ABTests>(ABTests.Get).tests.Single();
         Assert.Equal(("1", "tile_colors", true), (ab.testid, ab.name, ab.active));
         Assert.Equal("1", Ok<ABTests>(cb => ABTests.Get("1", cb)).tests.Single().testid);
-        Assert.Equal("GB", Ok<Countries.Country>(Countries.Get).code);
+        Assert.Equal("GB", Ok<Countries>(Countries.Get).countries.Single().code);
         Assert.Equal(new[] { "en_GB", "sv_SE" }, Ok<Locales>(Locales.Get).locales.Select(l => l.code));
         Assert.Contains(Ok<Localizations>(cb => Localizations.Get("sv_SE", cb)).localizations, l => l.key == "PLAY" && l.value == "Spela");
         Assert.Equal(new[] { 1, 2 }, Ok<Maps>(Maps.Get).maps.Select(m => m.order));

@@ -1,3 +1,5 @@
+using Microsoft.AspNetCore.Builder;
+using Microsoft.AspNetCore.Http;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Valvirex.API;
@@ -36,8 +38,10 @@ public class SignInJobTests : IClassFixture<ServerFixture>
         Assert.Contains("Level2 @(2,8) [LevelLocked]", show);
         var user = PlayerData.currentUser.user_id;
         Assert.Contains($"[analytics] user id {user}", play.Output);
+        // The third game's board is one the server no longer holds; a gem was earned offline.
         foreach (var sub in new[] { "01-01-01", "01-01-02", "01-01-03" })
-            Games.Post(new Games.GameRequest { crozzle_id = "1001", user_id = user, score = 3, level_id = sub }, g => { }, (c, p, m) => Assert.Fail("game not recorded"));
+            Games.Post(new Games.GameRequest { crozzle_id = sub == "01-01-03" ? "999999" : "1001", user_id = user, score = 3, level_id = sub }, g => { }, (c, p, m) => Assert.Fail("game not recorded"));
+        GlobalController.UpdateShardsOffline(10);
 
         var again = new Play(url, play.DataDir);
         again.Do("tap Login", "wait 1");
@@ -47,6 +51,9 @@ public class SignInJobTests : IClassFixture<ServerFixture>
         Assert.Contains("Level1 @(-2,-12.5) [LevelGold]", show);
         Assert.Contains("Star3 @(-2,-13.5) [StarGold]", show);
         Assert.Contains("Level2 @(2,1.5) [LevelCurrent]", show);
+        Assert.Contains("Gems @(0,0) \"16\"", show);
+        Assert.Equal(0, GlobalController.DownloadingInProgress);
+        Assert.Contains(GlobalController.LoadCachedPlayedValvirex(), b => b.crozzle_id == 1001);
 
         // A level tapped while the past boards are still being read downloads its board.
         PlayerData.pastValvirex.Clear();
@@ -67,6 +74,34 @@ public class SignInJobTests : IClassFixture<ServerFixture>
         Assert.Contains("Level1 @(-2,-6) [LevelCurrent]", show);
         Assert.True(ServerAPI.Instance.isOffline);
         Assert.Equal(54, PlayerData.valvirex.Count);
+    }
+
+    /// <summary>A server that answers every request with an empty body and the code answer gives its "METHOD /path".</summary>
+    static WebApplication Refusing(Func<string, int> answer)
+    {
+        var app = WebApplication.CreateBuilder().Build();
+        app.Urls.Add("http://127.0.0.1:0");
+        app.Run(c => { c.Response.StatusCode = answer(c.Request.Method + " " + c.Request.Path); return Task.CompletedTask; });
+        app.StartAsync().GetAwaiter().GetResult();
+        return app;
+    }
+
+    [Theory]
+    [InlineData(500, "500")]
+    [InlineData(409, "500")]
+    [InlineData(409, "404 500")]
+    public void ASignInTheServerRefusesGoesOnOfflineWithTheLocalUser(int users, string sessions)
+    {
+        var answers = new Queue<int>(sessions.Split(' ').Select(int.Parse));
+        var server = Refusing(call => call == "POST /api/v1/users" ? users : call == "POST /api/v1/sessions" && answers.Count > 0 ? answers.Dequeue() : 500);
+        Environment.SetEnvironmentVariable("ENGINE_DEVICE_ID", Guid.NewGuid().ToString("N"));
+        var play = new Play(server.Urls.First());
+        play.Do("tap Login", "wait 1");
+        Assert.StartsWith("scene: Map", play.Show());
+        Assert.Contains("Gems @(0,0) \"15\"", play.Show());
+        Assert.True(ServerAPI.Instance.isOffline);
+        server.DisposeAsync().AsTask().GetAwaiter().GetResult();
+        Environment.SetEnvironmentVariable("ENGINE_DEVICE_ID", null);
     }
 }
 

@@ -111,6 +111,15 @@ public class StoreJobTests : IClassFixture<ServerFixture>
         Assert.Equal(35, PlayerData.currentUser.gems);
         Assert.Contains("Gems @(0,0) \"35\"", play.Show());
         Assert.False(Frozen());
+
+        // The reroll waited for that purchase only: a later one rerolls nothing.
+        var offered = CrossSceneDataReceiver.CurrentOfferedTopics;
+        token = Guid.NewGuid().ToString("N");
+        ServerStandIn.MarkPaid(token);
+        play.Do("tap GemButton", "wait 1");
+        GameObject.Find("GemPackSmall").GetComponent<IAPButton>().CompletePurchase(token);
+        Assert.DoesNotContain("topic_reroll", play.Do("wait 2"));
+        Assert.Same(offered, CrossSceneDataReceiver.CurrentOfferedTopics);
     }
 
     /// <summary>The freeze overlay: its Animator's Freeze and its Image catching taps.</summary>

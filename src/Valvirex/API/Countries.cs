@@ -18,10 +18,7 @@ namespace Valvirex.API
 
 		public static string GetURL() { return URL; }
 
-        /// <summary>
-        /// The reply is deserialized as a single Country, not as the Countries list.
-        /// </summary>
-        public static void Get(UnityAction<Country> onSuccess)
+        public static void Get(UnityAction<Countries> onSuccess)
 		{
 			Singleton<ServerAPI>.Instance.SendGet(GetURL(), onSuccess, OnFail);
 		}

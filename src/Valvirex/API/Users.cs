@@ -224,6 +224,8 @@ namespace Valvirex.API
             {
                 errorMsg = "Problem with JSON";
             }
+
+            Debug.Log(errorMsg);
         }
     }
     
