@@ -242,9 +242,8 @@ public class AnalyticsController : Singleton<AnalyticsController>
             new Parameter(LIVES_LEFT, LivesController.Count));
 
         prevLevel = CrossSceneDataReceiver.CurrentCrozzleBoard.level_id;
-        // LEVEL_FINISH_EVENT has the same text as State.LEVEL_FINISH. A later topic reroll reports
-        // it as previous_state.
-        prevState = LEVEL_FINISH_EVENT;
+        // A later topic reroll reports it as previous_state.
+        prevState = State.LEVEL_FINISH;
     }
 
     public static void LogEventLevelExit()
@@ -274,8 +273,8 @@ public class AnalyticsController : Singleton<AnalyticsController>
             new Parameter(LIVES_LEFT, LivesController.Count));
 
         prevLevel = CrossSceneDataReceiver.CurrentCrozzleBoard.level_id;
-        // Same text as State.LEVEL_QUIT, which a later topic reroll reports as previous_state.
-        prevState = "level_quit";
+        // A later topic reroll reports it as previous_state.
+        prevState = State.LEVEL_QUIT;
     }
 
     public static void LogEventVote(int vote, string outcome)

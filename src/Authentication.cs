@@ -88,7 +88,7 @@ public class Authentication : IAuth
             
             PlayerPrefs.Save();
             action.Invoke();
-        }, (errorCode, s, s1) =>
+        }, (errorCode, param, errorMessage) =>
         {
             if (errorCode == 409)
             {

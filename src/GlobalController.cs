@@ -129,12 +129,12 @@ public class GlobalController : Singleton<GlobalController>
 		
 		if (oldValvirex.Exists(c => c.crozzle_id.ToString() == crozzleID))
 		{
-			CrozzleBoard getCrozzle = oldValvirex.FirstOrDefault(c => c.crozzle_id.ToString() == crozzleID);
-			if (getCrozzle != null)
+			CrozzleBoard cachedCrozzle = oldValvirex.FirstOrDefault(c => c.crozzle_id.ToString() == crozzleID);
+			if (cachedCrozzle != null)
 			{
-				if (!PlayerData.pastValvirex.ContainsKey(getCrozzle.crozzle_id.ToString()))
+				if (!PlayerData.pastValvirex.ContainsKey(cachedCrozzle.crozzle_id.ToString()))
 				{
-					PlayerData.pastValvirex.Add(getCrozzle.crozzle_id.ToString(), getCrozzle);
+					PlayerData.pastValvirex.Add(cachedCrozzle.crozzle_id.ToString(), cachedCrozzle);
 				}
 			}
 		}
@@ -143,11 +143,11 @@ public class GlobalController : Singleton<GlobalController>
 			// Incremented before the request and decremented in its callback, which also comes
 			// with no board when neither the server nor the local data has it.
 			DownloadingInProgress++;
-			Valvirex.API.Valvirex.Get(crozzleID.ToString(), delegate (Valvirex.API.Valvirex arg0)
+			Valvirex.API.Valvirex.Get(crozzleID, delegate (Valvirex.API.Valvirex response)
 			{
-				if (arg0.crozzle != null && !PlayerData.pastValvirex.ContainsKey(arg0.crozzle.crozzle_id.ToString()))
+				if (response.crozzle != null && !PlayerData.pastValvirex.ContainsKey(response.crozzle.crozzle_id.ToString()))
 				{
-					PlayerData.pastValvirex.Add(arg0.crozzle.crozzle_id.ToString(), arg0.crozzle);
+					PlayerData.pastValvirex.Add(response.crozzle.crozzle_id.ToString(), response.crozzle);
 				}
 				DownloadingInProgress--;
 			});
@@ -755,7 +755,7 @@ public class GlobalController : Singleton<GlobalController>
 				AnalyticsController.SetUserPropertyCurrentTestGroup(abTestName, config.inAnyAbTest[abTestName]);
 			}
 		},
-		delegate (long arg0, string s, string s1)
+		delegate (long errorCode, string param, string errorMessage)
 		{
 			Debug.Log("Config DownloadProblem using cached");
 			PlayerData.config = LoadCachedConfig();
@@ -811,7 +811,7 @@ public class GlobalController : Singleton<GlobalController>
 					isDone = true;
 
 				},
-				delegate (long arg0, string s, string s1)
+				delegate (long errorCode, string param, string errorMessage)
 				{
 					PlayerData.valvirex = LoadCached();
 					if (PlayerData.valvirex.Count == 0)
@@ -856,15 +856,15 @@ public class GlobalController : Singleton<GlobalController>
 			}
 
 			Batches.Post(
-				Batches.MakeList<Games.GameRequest>("/api/v1/games_multi", batchValvirex),
-				delegate (Games arg0)
+				Batches.MakeList<Games.GameRequest>(APIHelper.API_BASE + "games_multi", batchValvirex),
+				delegate (Games games)
 				{
 					wait = false;
 					// The offline queue is cleared only on success, so failed uploads are retried
 					// at the next launch.
 					ClearOfflineMode();
 				},
-				delegate (long arg0, string s, string s1)
+				delegate (long errorCode, string param, string errorMessage)
 				{
 					UnityEngine.Debug.Log("Batch Failed!");
 					wait = false;
@@ -897,7 +897,7 @@ public class GlobalController : Singleton<GlobalController>
 					isDone = true;
 
 				},
-				delegate (long arg0, string s, string s1)
+				delegate (long errorCode, string param, string errorMessage)
 				{
 
 					PlayerData.progress = LoadCachedProgress();

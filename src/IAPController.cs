@@ -25,7 +25,7 @@ public class IAPController : PopupPanel
 		{
 			Singleton<EventManager>.Instance.Invoke(new ShowUIPanelsEvent());
 			Singleton<EventManager>.Instance.Invoke(new PurchaseFailedEvent());
-			AnalyticsController.LogEventStoreVisit(string.Empty, "fail");
+			AnalyticsController.LogEventStoreVisit(string.Empty, AnalyticsController.Outcome.FAIL);
 		});
 	}
 

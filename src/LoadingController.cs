@@ -8,7 +8,7 @@ using UnityEngine.SceneManagement;
 /// </summary>
 public class LoadingController : Singleton<LoadingController> {
     private static readonly string DefaultScene = SceneName.Login;
-    private const float NotLoaded = 0.9f;
+    private const float ReadyToActivate = 0.9f;
 
     private string requestedScene;
     private IEnumerator requestedJob;
@@ -72,7 +72,7 @@ public class LoadingController : Singleton<LoadingController> {
             yield return requestedJob;
             requestedJob = null;
         }
-        while (operation.progress < NotLoaded) {
+        while (operation.progress < ReadyToActivate) {
             yield return null;
         }
         screenFade.FadeOut(() => operation.allowSceneActivation = true);

@@ -34,24 +34,24 @@ public class LossPanel : PopupPanel {
         backButton.onClick.AddListener(OnBackButtonClick);
         closeVoteBubbleButton.onClick.AddListener(OnCloseVoteBubbleButtonClick);
         upButton.onClick.AddListener(OnUpButtonClick);
-        downButton.onClick.AddListener(onDownButtonClick);
+        downButton.onClick.AddListener(OnDownButtonClick);
     }
 
     void OnUpButtonClick() {
 
-        AnalyticsController.LogEventVote(1, "fail");
+        AnalyticsController.LogEventVote(AnalyticsController.Vote.UP, AnalyticsController.Outcome.FAIL);
         CloseVoteBubbleButton();
     }
 
-    void onDownButtonClick() {
+    void OnDownButtonClick() {
 
-        AnalyticsController.LogEventVote(-1, "fail");
+        AnalyticsController.LogEventVote(AnalyticsController.Vote.DOWN, AnalyticsController.Outcome.FAIL);
         CloseVoteBubbleButton();
     }
 
     void OnCloseVoteBubbleButtonClick() {
 
-        AnalyticsController.LogEventVote(0, "fail");
+        AnalyticsController.LogEventVote(AnalyticsController.Vote.SKIPPED, AnalyticsController.Outcome.FAIL);
         CloseVoteBubbleButton();
     }
 
@@ -97,18 +97,18 @@ public class LossPanel : PopupPanel {
 
     bool VotingShouldAppear() {
 
-        int levelID = (CrossSceneDataReceiver.LevelID.level - 1) * sublevelsInOneLevel + CrossSceneDataReceiver.LevelID.sublevel;
-        int nextVotingLevel = PlayerPrefs.GetInt("NextVotingPopupLevel");
+        int levelTotalNumber = (CrossSceneDataReceiver.LevelID.level - 1) * sublevelsInOneLevel + CrossSceneDataReceiver.LevelID.sublevel;
+        int nextVotingLevel = PlayerPrefs.GetInt(WinPanel.NEXT_VOTING_POPUP_LEVEL);
         bool votingShouldAppear = false;
 
-        if (levelID == 1) {//prevent from showing vote bubble on level 1_1
+        if (levelTotalNumber == 1) {//prevent from showing vote bubble on level 1_1
             votingShouldAppear = false;
-            PlayerPrefs.SetInt("NextVotingPopupLevel", 4);
-        } else if (levelID - nextVotingLevel >= 0) {
+            PlayerPrefs.SetInt(WinPanel.NEXT_VOTING_POPUP_LEVEL, 4);
+        } else if (levelTotalNumber - nextVotingLevel >= 0) {
             votingShouldAppear = true;
 
-            int newNextVotingLevel = levelID + Random.Range(2, 4);
-            PlayerPrefs.SetInt("NextVotingPopupLevel", newNextVotingLevel);
+            int newNextVotingLevel = levelTotalNumber + Random.Range(2, 4);
+            PlayerPrefs.SetInt(WinPanel.NEXT_VOTING_POPUP_LEVEL, newNextVotingLevel);
         }
 
         return votingShouldAppear;

@@ -41,7 +41,7 @@ public class MagnetButton : MonoBehaviour, IPointerClickHandler {
                     });
                 } else {
                     if (CanUseOffline()) {
-                        UseMagnedOffline();
+                        UseMagnetOffline();
                     } else {
                         Singleton<EventManager>.Instance.Invoke(new IAPRequestedEvent());
                         Singleton<EventManager>.Instance.AddListener<PurchaseCompletedEvent>(UseMagnet);
@@ -73,7 +73,7 @@ public class MagnetButton : MonoBehaviour, IPointerClickHandler {
             Singleton<EventManager>.Instance.Invoke(new MagnetUsedEvent());
     }
 
-    private void UseMagnedOffline() {
+    private void UseMagnetOffline() {
         StartCoroutine(DelayNextUsage());
         if(PlayerData.currentUser != null) {
             PlayerData.currentUser.gems -= MagnetPrice;

@@ -9,7 +9,7 @@ public class MapTheme : Singleton<MapTheme> {
 
     MapMover mover;
 
-    #region Loading Mechanims
+    #region Loading Mechanisms
     /// <summary>
     /// The prefab's own MapMover is removed, and drags on the map go to the shared mover owned by
     /// this theme.

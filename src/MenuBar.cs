@@ -62,10 +62,10 @@ public class MenuBar : MonoBehaviour
 		// The open flag and the button animator's Active bool are flipped separately and can drift
 		// if either is set elsewhere.
 		open = !open;
-		ToogleBar(open);
+		ToggleBar(open);
 	}
 
-	public void ToogleBar(bool state)
+	public void ToggleBar(bool state)
 	{
 		if (state)
 		{

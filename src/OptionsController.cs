@@ -84,8 +84,8 @@ public class OptionsController : PopupPanel
 			AnalyticsController.LogEventChangedLocale(Settings.GetLangOnIndex(OldLangIndex), Settings.GetCurrentLang());
 		}
 
-		string music = Music.isOn ? "enable" : "disable";
-		string sound = Sound.isOn ? "enable" : "disable";
+		string music = Music.isOn ? AnalyticsController.OptionsToggle.ENABLE : AnalyticsController.OptionsToggle.DISABLE;
+		string sound = Sound.isOn ? AnalyticsController.OptionsToggle.ENABLE : AnalyticsController.OptionsToggle.DISABLE;
 		AnalyticsController.LogEventMenu(music, sound);
 	}
 

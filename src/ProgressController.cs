@@ -59,7 +59,7 @@ public class ProgressController : MonoBehaviour {
                 Debug.Log("Game Sent");
                 PlayerData.currentUser.gems = gameResp.user.gems;
             },
-            (status, s, arg3) => {
+            (errorCode, param, errorMessage) => {
                 GlobalController.AddPlayedOnOfflineMode(request);
 
                 // save cache progress
@@ -101,7 +101,7 @@ public class ProgressController : MonoBehaviour {
     private void OnPostGameEvent(PostGameEvent e) {
         if (PlayerData.currentUser != null) {
             PostGameProgress(e.GameWon);
-            string analyticsResult = e.GameWon ? "pass" : "fail";
+            string analyticsResult = e.GameWon ? AnalyticsController.Outcome.PASS : AnalyticsController.Outcome.FAIL;
             AnalyticsController.LogEventLevelFinish(analyticsResult);
         }
 

@@ -233,7 +233,7 @@ public class RerollController : MonoBehaviour
             // Cache is saved then reloaded, so PlayerData always mirrors the stored copy.
             GlobalController.SaveCachedRerollValvirex(userRerollValvirex.valvirex);
             PlayerData.rerollValvirex = GlobalController.LoadCachedRerollValvirex();
-        }, (long arg0, string s, string s1) =>
+        }, (long errorCode, string param, string errorMessage) =>
         {
 
         }, PlayerData.currentLevel.ToString(), 0, 0);

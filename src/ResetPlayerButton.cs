@@ -28,7 +28,7 @@ public class ResetPlayerButton : MonoBehaviour
         }
         Singleton<GlobalController>.Instance.AlternativeUserID = RandomString(20);
         Debug.Log("New AlternativeUserID: " + Singleton<GlobalController>.Instance.AlternativeUserID);
-        SceneManager.LoadScene("Login");
+        SceneManager.LoadScene(SceneName.Login);
     }
 
     /// <summary>

@@ -91,7 +91,7 @@ public class ServerAPI : Singleton<ServerAPI>
 
 	IEnumerator SendGetCoroutine(string apiCommand, UnityAction<string> onSuccess, UnityAction<long, string, string> onFail)
 	{
-		var url = APIHelper.API_URL + "/api/v1/" + apiCommand;
+		var url = APIHelper.API_URL + APIHelper.API_BASE + apiCommand;
 		var www = UnityWebRequest.Get(url);
 		// Auth headers are set before the offline check, so a request dropped while offline still
 		// had auth applied.
@@ -133,7 +133,7 @@ public class ServerAPI : Singleton<ServerAPI>
 
 	IEnumerator SendPostCoroutine(string apiCommand, string apiParams, UnityAction<string> onSuccess, UnityAction<long, string, string> onFail)
 	{
-		var url = APIHelper.API_URL + "/api/v1/" + apiCommand;
+		var url = APIHelper.API_URL + APIHelper.API_BASE + apiCommand;
 		UnityWebRequest www = UnityWebRequest.Post(url, string.Empty);
 		// With null apiParams the request body is empty instead of JSON, as used by
 		// Purchases.Post.
@@ -174,7 +174,7 @@ public class ServerAPI : Singleton<ServerAPI>
 
 	IEnumerator SendPutCoroutine(string apiCommand, string apiParams, UnityAction<string> onSuccess, UnityAction<long, string, string> onFail)
 	{
-		var url = APIHelper.API_URL + "/api/v1/" + apiCommand;
+		var url = APIHelper.API_URL + APIHelper.API_BASE + apiCommand;
 
 		// apiParams must not be null here, since Encoding.GetBytes throws on null, unlike the POST
 		// path.
@@ -215,7 +215,7 @@ public class ServerAPI : Singleton<ServerAPI>
 	/// </summary>
 	IEnumerator SendDeleteCoroutine(string apiCommand, UnityAction<string> onSuccess, UnityAction<long, string, string> onFail)
 	{
-		var url = APIHelper.API_URL + "/api/v1/" + apiCommand;
+		var url = APIHelper.API_URL + APIHelper.API_BASE + apiCommand;
 
 		UnityWebRequest www = UnityWebRequest.Delete(url);
 		

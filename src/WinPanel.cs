@@ -10,7 +10,7 @@ using UnityEngine.UI;
 public class WinPanel : PopupPanel {
     private bool votingDidAppear;
     private bool movedToNextPage;
-    public const string NEXT_VOTING_POPUOP_LEVEL = "NextVotingPopupLevel";
+    public const string NEXT_VOTING_POPUP_LEVEL = "NextVotingPopupLevel";
     private const string LastSublevelPopupKey = "LastSublevelPopup";
     [SerializeField]
     private AudioClip audioOnWinPanel;
@@ -54,19 +54,19 @@ public class WinPanel : PopupPanel {
         closeInviteBubbleButton.onClick.AddListener(OnCloseInviteBubbleButtonClick);
         closeVoteBubbleButton.onClick.AddListener(OnCloseVoteBubbleButtonClick);
         upButton.onClick.AddListener(OnUpButtonClick);
-        downButton.onClick.AddListener(onDownButtonClick);
+        downButton.onClick.AddListener(OnDownButtonClick);
         votingDidAppear = false;
     }
 
     private void OnUpButtonClick() {
         // Vote values are 1 for up, -1 for down and 0 when the bubble is closed.
-        AnalyticsController.LogEventVote(1, "pass");
+        AnalyticsController.LogEventVote(AnalyticsController.Vote.UP, AnalyticsController.Outcome.PASS);
         CloseVoteBubbleButton();
         StartCoroutine(MoveToNextPageDelay(0));
     }
 
-    private void onDownButtonClick() {
-        AnalyticsController.LogEventVote(-1, "pass");
+    private void OnDownButtonClick() {
+        AnalyticsController.LogEventVote(AnalyticsController.Vote.DOWN, AnalyticsController.Outcome.PASS);
         CloseVoteBubbleButton();
         StartCoroutine(MoveToNextPageDelay(0));
     }
@@ -108,7 +108,7 @@ public class WinPanel : PopupPanel {
     }
 
     private void OnCloseVoteBubbleButtonClick() {
-        AnalyticsController.LogEventVote(0, "pass");
+        AnalyticsController.LogEventVote(AnalyticsController.Vote.SKIPPED, AnalyticsController.Outcome.PASS);
         CloseVoteBubbleButton();
         StartCoroutine(MoveToNextPageDelay(0));
     }
@@ -162,7 +162,6 @@ public class WinPanel : PopupPanel {
     /// Since (13 - 3) % 10 == 0, the invite shows.
     /// </summary>
     private bool InviteShouldAppear() {
-        int levelTotalNumber = CrossSceneDataReceiver.LevelID.level * sublevelsInOneLevel + CrossSceneDataReceiver.LevelID.sublevel;
         int sublevelTotalNumber = CrossSceneDataReceiver.CompletedLevels * sublevelsInOneLevel + CrossSceneDataReceiver.LevelID.sublevel;
         int lastPopupSublevel = PlayerPrefs.GetInt(LastSublevelPopupKey);
 
@@ -180,20 +179,20 @@ public class WinPanel : PopupPanel {
         // LevelID.level is treated as 1-based here, unlike in InviteShouldAppear.
         int levelTotalNumber = (CrossSceneDataReceiver.LevelID.level - 1) * sublevelsInOneLevel + CrossSceneDataReceiver.LevelID.sublevel;
         // A missing key reads as 0, so every total above 1 shows the vote until a value is stored.
-        int nextPopupNumber = PlayerPrefs.GetInt(NEXT_VOTING_POPUOP_LEVEL);
+        int nextPopupNumber = PlayerPrefs.GetInt(NEXT_VOTING_POPUP_LEVEL);
         bool shouldAppear = false;
         // Winning the first sublevel never shows the vote, and the first vote is scheduled for
         // total 4.
         if (levelTotalNumber == 1) {
             shouldAppear = false;
-            PlayerPrefs.SetInt(NEXT_VOTING_POPUOP_LEVEL, 4);
+            PlayerPrefs.SetInt(NEXT_VOTING_POPUP_LEVEL, 4);
         } else {
             if (levelTotalNumber - nextPopupNumber >= 0) {
                 shouldAppear = true;
                 // Integer Random.Range excludes its maximum, so the next vote comes 2 or 3
                 // sublevels later; for example, 7 becomes 9 or 10.
-                int newDelay = levelTotalNumber + Random.Range(2, 4);
-                PlayerPrefs.SetInt(NEXT_VOTING_POPUOP_LEVEL, newDelay);
+                int nextPopupLevel = levelTotalNumber + Random.Range(2, 4);
+                PlayerPrefs.SetInt(NEXT_VOTING_POPUP_LEVEL, nextPopupLevel);
             }
         }
 

@@ -14,17 +14,17 @@ namespace Valvirex.API
 
 		public static void Get(string crozzleID, UnityAction<Valvirex> onSuccess)
 		{
-			var URL = GetURL(crozzleID);
+			var url = GetURL(crozzleID);
 			// On any failure the board is taken from local data: first the player's saved boards,
 			// then the bundled reroll boards for the current locale.
-			Singleton<ServerAPI>.Instance.SendGet(URL, onSuccess, (arg0, s, arg2)=> 
+			Singleton<ServerAPI>.Instance.SendGet(url, onSuccess, (errorCode, param, errorMessage)=> 
 			{
 				// crozzleID must be numeric, or long.Parse throws inside the callback.
 				var id = long.Parse(crozzleID);
-                var data = Singleton<NoResourceLoader>.Instance.RerollValvirex[PlayerData.LongLocale].valvirex;
+                var rerollBoards = Singleton<NoResourceLoader>.Instance.RerollValvirex[PlayerData.LongLocale].valvirex;
 				var board = PlayerData.valvirex.Find((CrozzleBoard candidate) => candidate.crozzle_id == id);
 				if (board == null)
-					board = data.Find((CrozzleBoard candidate) => candidate.crozzle_id == id);
+					board = rerollBoards.Find((CrozzleBoard candidate) => candidate.crozzle_id == id);
 
                 var crozz = new Valvirex() { crozzle = board };
                 // board may still be null here if neither source has the id; onSuccess gets it
