@@ -39,8 +39,8 @@ public class AudioController : Singleton<AudioController>
 
     public static void PlayRandomFromSounds(List<AudioClip> audioClips)
     {
-        var id = Random.Range(0, audioClips.Count);
-        Instance.SoundSource.PlayOneShot(audioClips[id]);
+        var index = Random.Range(0, audioClips.Count);
+        Instance.SoundSource.PlayOneShot(audioClips[index]);
     }
 
     public static void ChangeGroupMute(string groupName, bool enabled)

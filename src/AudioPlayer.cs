@@ -29,7 +29,7 @@ public class AudioPlayer : MonoBehaviour
 
     public void PlayRandomFromSounds(List<AudioClip> clips)
     {
-        var id = Random.Range(0, clips.Count);
-        AudioController.PlaySound(clips[id]);
+        var index = Random.Range(0, clips.Count);
+        AudioController.PlaySound(clips[index]);
     }
 }

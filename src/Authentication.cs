@@ -252,7 +252,7 @@ public class Authentication : IAuth
             return;
         }
         
-        string userAndToken = $"Basic {System.Convert.ToBase64String(System.Text.Encoding.ASCII.GetBytes($"{UserID}:{Token}"))}";
-        request.SetRequestHeader("Authorization", userAndToken);
+        string authorization = $"Basic {System.Convert.ToBase64String(System.Text.Encoding.ASCII.GetBytes($"{UserID}:{Token}"))}";
+        request.SetRequestHeader("Authorization", authorization);
     }
 }

@@ -93,9 +93,9 @@ public class BuyMovesPanel : PopupPanel {
         yield return new WaitForSeconds(2f);
 
         rewardVideoButton.gameObject.SetActive(false);
-        Vector3 newMarkerPosition = buyMovesButtonContainer.gameObject.GetComponent<RectTransform>().localPosition;
-        newMarkerPosition.x = 0;
-        buyMovesButtonContainer.gameObject.GetComponent<RectTransform>().localPosition = newMarkerPosition;
+        Vector3 containerPosition = buyMovesButtonContainer.gameObject.GetComponent<RectTransform>().localPosition;
+        containerPosition.x = 0;
+        buyMovesButtonContainer.gameObject.GetComponent<RectTransform>().localPosition = containerPosition;
     }
 
     private void BuyMoves(PurchaseCompletedEvent e) {       

@@ -11,7 +11,7 @@ public class CollisionResolver : MonoBehaviour {
     /// </summary>
     [SerializeField] private float margin;
 
-    private TileGroup draggedTile;
+    private TileGroup draggedTileGroup;
     private List<TileGroup> dragCollisions;
 
     /// <summary>
@@ -30,8 +30,8 @@ public class CollisionResolver : MonoBehaviour {
     /// </summary>
     [SerializeField] private float limitRadius = 15f;
 
-    Vector3 normalsize = new Vector3(1f, 1f, 1f);
-    Vector3 bigsize = new Vector3(1.3f, 1.3f, 1f);
+    Vector3 normalScale = new Vector3(1f, 1f, 1f);
+    Vector3 enlargedScale = new Vector3(1.3f, 1.3f, 1f);
     /// <summary>
     /// Filled as a side effect of every tile-level collision test, including the search loops, so
     /// it is cleared each frame after being read.
@@ -54,7 +54,7 @@ public class CollisionResolver : MonoBehaviour {
     /// events are raised and all tiles are reset to normal scale.
     /// </summary>
     private void Update() {
-        if (draggedTile != null) {
+        if (draggedTileGroup != null) {
             DetectDragCollisions();
             RaiseLowerTiles();
         } else {
@@ -65,7 +65,7 @@ public class CollisionResolver : MonoBehaviour {
 
             foreach (var tileGroup in Singleton<BoardController>.Instance.TileGroups) {
                 foreach (var tile in tileGroup.Tiles) {
-                    tile.transform.localScale = normalsize;
+                    tile.transform.localScale = normalScale;
                 }
             }
         }
@@ -81,52 +81,50 @@ public class CollisionResolver : MonoBehaviour {
                 foreach (var tile in tileGroup.Tiles) {
                     // The last recorded tile is left untouched here so the tile picked below does
                     // not flicker back to normal scale before being enlarged again.
-                    if (tile.transform.localScale != normalsize && tile != CollidingTiles[CollidingTiles.Count - 1]) {
-                        tile.transform.localScale = normalsize;
+                    if (tile.transform.localScale != normalScale && tile != CollidingTiles[CollidingTiles.Count - 1]) {
+                        tile.transform.localScale = normalScale;
                     }
                 }
             }
 
             // find which colliding tile is actually magneted
             float closestDistance = float.PositiveInfinity;
-            int index = 0;
-            for (int tileGroup1 = 0; tileGroup1 < CollidingTiles.Count; tileGroup1++) {
-                for (int t = 0; t < draggedTile.Tiles.Length; t++) {
+            int closestIndex = 0;
+            for (int i = 0; i < CollidingTiles.Count; i++) {
+                for (int t = 0; t < draggedTileGroup.Tiles.Length; t++) {
                     var distance =
-                        (CollidingTiles[tileGroup1].transform.position - draggedTile.Tiles[t].transform.position)
+                        (CollidingTiles[i].transform.position - draggedTileGroup.Tiles[t].transform.position)
                         .magnitude;
                     // Tiles of the dragged group itself are skipped; if every entry belongs to it,
                     // the distance stays infinite and nothing is enlarged.
-                    if (distance < closestDistance && CollidingTiles[tileGroup1].TileGroup != draggedTile) {
+                    if (distance < closestDistance && CollidingTiles[i].TileGroup != draggedTileGroup) {
                         closestDistance = distance;
-                        index = tileGroup1;
+                        closestIndex = i;
                     }
                 }
             }
 
-            var magnetedTile = CollidingTiles[CollidingTiles.Count - 1];
             // get the index with the lowest distance and raise 
             if (closestDistance != float.PositiveInfinity) {
-                magnetedTile = CollidingTiles[index];
+                var closestTile = CollidingTiles[closestIndex];
                 // Moving the tile to the end of its parent's children draws it above its siblings.
-                magnetedTile.transform.SetAsLastSibling();
-                magnetedTile.transform.localScale = bigsize;
+                closestTile.transform.SetAsLastSibling();
+                closestTile.transform.localScale = enlargedScale;
             }
 
             // Cleared so the next frame's FindCollisions starts from an empty list.
             CollidingTiles.Clear();
-        } else if (CollidingTiles.Count <= 0) {
-            CollidingTiles.Clear();
+        } else {
             foreach (var tileGroup in Singleton<BoardController>.Instance.TileGroups) {
                 foreach (var tile in tileGroup.Tiles) {
-                    tile.transform.localScale = normalsize;
+                    tile.transform.localScale = normalScale;
                 }
             }
         }
     }
 
     private void DetectDragCollisions() {
-        var currentCollisions = FindCollisions(draggedTile);
+        var currentCollisions = FindCollisions(draggedTileGroup);
         // Finished events go out before started events, so a group that leaves and another that
         // enters in the same frame are reported in that order.
         DetectDragCollisionFinished(currentCollisions);
@@ -243,17 +241,17 @@ public class CollisionResolver : MonoBehaviour {
     /// collide; on a collision it settles on the last position that was free of overlaps.
     /// </summary>
     private void ResolveLimits(TileGroup tileGroup) {
-        var withinLimitsDestinationPosition = tileGroup.DestinationPosition;
+        var lastFreeDestinationPosition = tileGroup.DestinationPosition;
         // The direction is fixed once from the starting destination; a group at the origin gives a
         // zero vector.
-        var outOfLimitsDirection = -withinLimitsDestinationPosition.normalized;
+        var towardOriginDirection = -lastFreeDestinationPosition.normalized;
         while (!IsWithinLimits(tileGroup) && FindCollisions(tileGroup).Count == 0) {
-            withinLimitsDestinationPosition = tileGroup.DestinationPosition;
-            tileGroup.DestinationPosition += outOfLimitsDirection * step;
+            lastFreeDestinationPosition = tileGroup.DestinationPosition;
+            tileGroup.DestinationPosition += towardOriginDirection * step;
         }
 
         if (FindCollisions(tileGroup).Count != 0) {
-            tileGroup.DestinationPosition = withinLimitsDestinationPosition;
+            tileGroup.DestinationPosition = lastFreeDestinationPosition;
         }
         tileGroup.MoveSmoothly();
     }
@@ -317,19 +315,18 @@ public class CollisionResolver : MonoBehaviour {
     }
 
     /// <summary>
-    /// Returns true only when every tile of the group lies within limitRadius; despite its name,
-    /// isOutOfLimits holds that result.
+    /// Returns true only when every tile of the group lies within limitRadius.
     /// </summary>
     private bool IsWithinLimits(TileGroup tileGroup) {
-        var isOutOfLimits = true;
+        var isWithinLimits = true;
         foreach (var tile in tileGroup.Tiles) {
             if (tile.DestinationPosition.magnitude > limitRadius) {
-                isOutOfLimits = false;
+                isWithinLimits = false;
                 break;
             }
         }
 
-        return isOutOfLimits;
+        return isWithinLimits;
     }
 
     private void OnBoardReady(BoardReadyEvent e) {
@@ -349,10 +346,10 @@ public class CollisionResolver : MonoBehaviour {
     }
 
     private void OnDragStarted(DragStartedEvent e) {
-        draggedTile = e.TileGroup;
+        draggedTileGroup = e.TileGroup;
     }
 
     private void OnDragFinished(DragFinishedEvent e) {
-        draggedTile = null;
+        draggedTileGroup = null;
     }
 }

@@ -58,9 +58,9 @@ public class EventManager : Singleton<EventManager>
 		if (listeners.ContainsKey(e.GetType()))
         {
             // ToList to fix issue when removing listeners whilst iterating
-            foreach (var @delegate in listeners[e.GetType()].ToList())
+            foreach (var listener in listeners[e.GetType()].ToList())
             {
-                @delegate(e);
+                listener(e);
             }
         }
     }

@@ -16,13 +16,13 @@ public class FlyNextGem : StateMachineBehaviour
             .Find("ShardBar")
             .GetComponent<ShardsController>().UpdateCurrentShardsCount();
 
-        int shardsEarned = GameObject
+        int currentShards = GameObject
             .Find("ShardBar")
             .GetComponent<ShardsController>().GetCurrentShardsCount();
 
         GameObject
             .Find("ShardCountText")
-            .GetComponent<TextMeshProUGUI>().text = shardsEarned + "/10";
+            .GetComponent<TextMeshProUGUI>().text = currentShards + "/10";
 
         // FlyFirstGem on the current shard is cleared after use so the bar updates only once for
         // it.

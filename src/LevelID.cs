@@ -8,19 +8,19 @@ public class LevelID {
     /// <summary>
     /// Missing parts stay 0, so new LevelID(2) means map 2, level 0, sublevel 0.
     /// </summary>
-    public LevelID(params int[] element) {
-        if (element.Length > 0) map = element[0];
-        if (element.Length > 1) level = element[1];
-        if (element.Length > 2) sublevel = element[2];
+    public LevelID(params int[] parts) {
+        if (parts.Length > 0) map = parts[0];
+        if (parts.Length > 1) level = parts[1];
+        if (parts.Length > 2) sublevel = parts[2];
     }
 
-    public LevelID(String s) {
+    public LevelID(String text) {
         // A null string leaves every field 0; a string with fewer than two parts throws.
-        if (s == null) return;
-        int[] x = s.Split('-').Select(int.Parse).ToArray();
-        map = x[0];
-        level = x[1];
-        if (x.Length > 2) sublevel = x[2];
+        if (text == null) return;
+        int[] parts = text.Split('-').Select(int.Parse).ToArray();
+        map = parts[0];
+        level = parts[1];
+        if (parts.Length > 2) sublevel = parts[2];
     }
 
     public override bool Equals(object obj) {
@@ -76,12 +76,12 @@ public class LevelID {
     }
 
     /// <summary>
-    /// Changes this instance in place; Add(4) on (1,1,1) gives (1,2,2). Zero or negative i leaves
-    /// it unchanged.
+    /// Changes this instance in place; Add(4) on (1,1,1) gives (1,2,2). Zero or negative steps
+    /// leave it unchanged.
     /// </summary>
-    public LevelID Add(int i) {
+    public LevelID Add(int steps) {
         LevelID id = this;   
-        for (; i > 0; i--)
+        for (; steps > 0; steps--)
         {
             if (id.sublevel < 3)
                 id.sublevel++;

@@ -42,18 +42,18 @@ public class LevelSelectController : MonoBehaviour {
 
         List<CrozzleBoard> offlineValvirex = null;
         // NOTE: this will make sure that the valvirex are always able to load
-        foreach (var i in valvirex)
+        foreach (var boards in valvirex)
         {
-            LevelID id = new LevelID(new int[] { level.ID.map, level.ID.level, Array.IndexOf(valvirex, i) + 1 });
+            LevelID id = new LevelID(level.ID.map, level.ID.level, Array.IndexOf(valvirex, boards) + 1);
 
-            if (i.Count == 0){
+            if (boards.Count == 0){
                 // Make sure it will not fetch the offlineValvirex in this function multiple times when valvirex.Count == 0
                 if(offlineValvirex == null){
                     offlineValvirex = Singleton<NoResourceLoader>.Instance.OfflineValvirex[PlayerData.LongLocale].valvirex;
                 }
 
                 // Fetch from offline valvirex
-                valvirex[Array.IndexOf(valvirex, i)].AddRange(
+                valvirex[Array.IndexOf(valvirex, boards)].AddRange(
                     offlineValvirex.Where(board =>{
                         return board.level_id == id.ToString();
                     })

@@ -48,37 +48,37 @@ public class LevelUI : MonoBehaviour, IPointerClickHandler {
         Color goldColor, Color goldHardColor, Color cyanColor, Color cyanHardColor, GameObject redEye)
     {
 
-        var image     = gray;
+        var sprite    = gray;
         var textColor = grayColor;
         
         if (Hard) 
         {
-            GameObject go = Instantiate(redEye);
-            go.transform.SetParent(transform,false);
-            go.transform.localPosition = Vector3.zero;
+            GameObject redEyeInstance = Instantiate(redEye);
+            redEyeInstance.transform.SetParent(transform,false);
+            redEyeInstance.transform.localPosition = Vector3.zero;
         }
         
         // The look is chosen by priority: locked overrides current, and current overrides three
         // stars. Otherwise it stays gray.
         if (Stars >= 3)
         {
-            image = Hard ? goldHard : gold;
+            sprite = Hard ? goldHard : gold;
             textColor = Hard ? goldHardColor : goldColor;
 
         }
         if (Current)
         {
-            image     = Hard ? cyanHard : cyan;
+            sprite    = Hard ? cyanHard : cyan;
             textColor = Hard ? cyanHardColor : cyanColor;
         }
         if (!Unlocked)
         {
-            image     = Hard ? grayHard : gray;
+            sprite    = Hard ? grayHard : gray;
             textColor = Hard ? grayHardColor : grayColor;
         }
         StarsContainer.DisplayContainer(Unlocked && Stars > 0);
         StarsContainer.SetStarAmount(Stars);
-        GetComponent<SpriteRenderer>().sprite = image;
+        GetComponent<SpriteRenderer>().sprite = sprite;
         var text = GetComponentInChildren<TextMeshPro>();
         text.color = textColor;
         if (Hard){

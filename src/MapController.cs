@@ -80,52 +80,50 @@ public class MapController : MonoBehaviour {
             return ui.ID.ToStringWithoutSub();
         });
 
-        foreach (CrozzleBoard default_board in valvirex) {
+        foreach (CrozzleBoard board in valvirex) {
 
             // A level_id such as "1-2-3" splits into map 1, level 2, sublevel 3; anything that is
             // not a number makes int.Parse throw.
-            LevelID id = new LevelID(
-                default_board.level_id.Split('-').Select(int.Parse).ToArray()
+            LevelID levelID = new LevelID(
+                board.level_id.Split('-').Select(int.Parse).ToArray()
             );
 
-            if (levels.ContainsKey(id.ToStringWithoutSub())) {
-                levels[id.ToStringWithoutSub()].LoadData(default_board, id.sublevel);
+            if (levels.ContainsKey(levelID.ToStringWithoutSub())) {
+                levels[levelID.ToStringWithoutSub()].LoadData(board, levelID.sublevel);
             }
 
         }
 
         // Not null at start, so the null test below never holds on the first pass and the first
         // level relies on the Stars check of this empty instance.
-        LevelUI lastcompletedlevel = new LevelUI();
-        List<LevelID> levelIDs = new List<LevelID>();
+        LevelUI previousLevel = new LevelUI();
 
-        foreach (Valvirex.API.UserProgress.Game g in progress) {
+        foreach (Valvirex.API.UserProgress.Game game in progress) {
 
-            if (g.level_id == null) continue;
+            if (game.level_id == null) continue;
 
-            LevelID g_id = new LevelID(
-                    g.level_id.Split('-').Select(int.Parse).ToArray()
+            LevelID gameLevelID = new LevelID(
+                    game.level_id.Split('-').Select(int.Parse).ToArray()
                 );
-            levelIDs.Add(g_id);
 
             // Each progress entry with a positive score adds one star, so three scored sublevels
             // give three stars.
-            if (levels.ContainsKey(g_id.ToStringWithoutSub()) && int.Parse(g.score) > 0) {
-                levels[g_id.ToStringWithoutSub()].Stars += 1;
+            if (levels.ContainsKey(gameLevelID.ToStringWithoutSub()) && int.Parse(game.score) > 0) {
+                levels[gameLevelID.ToStringWithoutSub()].Stars += 1;
             }
 
         }
 
         // Fewer than three progress entries on this map mark level 1 as current, so a fresh map
         // always shows a starting point.
-        if (progress.Count(e => new LevelID(e.level_id).map == id) < 3) {
+        if (progress.Count(game => new LevelID(game.level_id).map == id) < 3) {
             levels[new LevelID(id, 1).ToStringWithoutSub()].Current = true;
         }
 
         foreach (KeyValuePair<string, LevelUI> item in levels) {
             // A level becomes current when the level before it in dictionary order has at least
             // three stars and this one has fewer.
-            if (((lastcompletedlevel == null) && (item.Value.Stars < 3)) || ((lastcompletedlevel.Stars >= 3) && item.Value.Stars < 3)) {
+            if (((previousLevel == null) && (item.Value.Stars < 3)) || ((previousLevel.Stars >= 3) && item.Value.Stars < 3)) {
                 item.Value.Current = true;
             }
 
@@ -140,11 +138,11 @@ public class MapController : MonoBehaviour {
             if (item.Value.ValvirexBoards.Length == 0)
                 item.Value.gameObject.SetActive(false);
 
-            lastcompletedlevel = item.Value;
+            previousLevel = item.Value;
         }
 
         // A player already on a later map has every level here forced to three stars.
-        if (CompletedLevels <= LevelCount && PlayerData.currentLevel.map > lastcompletedlevel.ID.map) {
+        if (CompletedLevels <= LevelCount && PlayerData.currentLevel.map > previousLevel.ID.map) {
             foreach (KeyValuePair<string, LevelUI> item in levels) {
                 item.Value.Unlocked = true;
                 item.Value.Current = false;
@@ -153,7 +151,7 @@ public class MapController : MonoBehaviour {
 
                 if (done) CompletedLevels++;
             }
-        } else if (CompletedLevels <= LevelCount && PlayerData.currentLevel.map == lastcompletedlevel.ID.map) {
+        } else if (CompletedLevels <= LevelCount && PlayerData.currentLevel.map == previousLevel.ID.map) {
             // On the player's current map, only levels before the current one are filled to three
             // stars.
             foreach (KeyValuePair<string, LevelUI> item in levels) {
@@ -180,13 +178,13 @@ public class MapController : MonoBehaviour {
 
         // When the count reaches the number of levels on the player's latest map, the next map is
         // loaded and appended.
-        if (CompletedLevels >= LevelCount && PlayerData.currentLevel.map == lastcompletedlevel.ID.map) {
+        if (CompletedLevels >= LevelCount && PlayerData.currentLevel.map == previousLevel.ID.map) {
             Singleton<MapTheme>.Instance.LoadNext();
         }
 
         // Loot boxes are keyed by their ID as a string; duplicate IDs make ToDictionary throw.
         LootBoxes = GetComponentsInChildren<LootBoxUI>().ToDictionary(ui => {
-            return string.Empty + ui.getID;
+            return string.Empty + ui.ID;
         });
     }
 
@@ -209,11 +207,9 @@ public class MapController : MonoBehaviour {
         foreach (KeyValuePair<string, LootBoxUI> item in LootBoxes) {
             Button.ButtonClickedEvent buttonClickedEvent = new Button.ButtonClickedEvent();
 
-            KeyValuePair<string, LootBoxUI> ui = item;
-
             // Boxes the player has already opened are hidden; offline progress from the cache may
             // have no user.
-            if (PlayerData.progress.user?.OpenedBoxes?.Contains(item.Value.getID) == true) {
+            if (PlayerData.progress.user?.OpenedBoxes?.Contains(item.Value.ID) == true) {
                 item.Value.gameObject.SetActive(false);
             }
 

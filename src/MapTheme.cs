@@ -71,10 +71,10 @@ public class MapTheme : Singleton<MapTheme> {
 
         map.transform.localPosition = oldPos;
 
-        BoxCollider2D[] children = map.transform.GetChild(0).GetComponentsInChildren<BoxCollider2D>(false);
+        BoxCollider2D[] colliders = map.transform.GetChild(0).GetComponentsInChildren<BoxCollider2D>(false);
         // The scroll limit comes from the bottom edge of the last collider under child 0, offset
         // by half the camera height.
-        mover.SetMin(transform.position.y - children[children.Length - 1].transform.position.y - children[children.Length - 1].bounds.extents.y + Camera.main.orthographicSize);
+        mover.SetMin(transform.position.y - colliders[colliders.Length - 1].transform.position.y - colliders[colliders.Length - 1].bounds.extents.y + Camera.main.orthographicSize);
     }
 
     void Initialize() {

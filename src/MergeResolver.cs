@@ -10,7 +10,7 @@ public class MergeResolver : MonoBehaviour {
     /// <summary>
     /// Number of extra random merges still owed by the super magnet; each merge event uses one.
     /// </summary>
-    int TilesToBeMerged;
+    int extraMergesOwed;
 
     /// <summary>
     /// How close two tiles must be to count as current neighbours.
@@ -43,10 +43,10 @@ public class MergeResolver : MonoBehaviour {
     private TileGroup FindMatchingTileGroup(TileGroup tileGroup) {
         foreach (var tile in tileGroup.Tiles) {
             foreach (var otherTile in Singleton<BoardController>.Instance.Tiles) {
-                var distance = tile.OriginalPosition - otherTile.OriginalPosition;
+                var offset = tile.OriginalPosition - otherTile.OriginalPosition;
                 // Only the x and y components are compared, so only orthogonally adjacent original
                 // positions at a distance of exactly one match.
-                if (tile.TileGroup != otherTile.TileGroup && ((Vector2) distance).magnitude == 1f) {
+                if (tile.TileGroup != otherTile.TileGroup && ((Vector2) offset).magnitude == 1f) {
                     return otherTile.TileGroup;
                 }
             }
@@ -135,8 +135,8 @@ public class MergeResolver : MonoBehaviour {
 
         Singleton<EventManager>.Instance.Invoke(new TileGroupMergedEvent(resultTileGroup));
 
-        foreach (var Tile in resultTileGroup.Tiles) {
-            Tile.transform.localScale = new Vector3(1f, 1f, 1f);
+        foreach (var tile in resultTileGroup.Tiles) {
+            tile.transform.localScale = new Vector3(1f, 1f, 1f);
         }
     }
 
@@ -149,7 +149,7 @@ public class MergeResolver : MonoBehaviour {
     }
 
     private void OnMagnetUsed(MagnetUsedEvent e) {
-        TilesToBeMerged = 0;
+        extraMergesOwed = 0;
         AnalyticsController.LogEventBoosterUsed("magnet");
         MergeRandomTileGroups();
     }
@@ -157,14 +157,14 @@ public class MergeResolver : MonoBehaviour {
     private void OnSuperMagnetUsed(SuperMagnetUsedEvent e) {
         // A super magnet performs one merge and then half the current group count more, one after
         // each merge event.
-        TilesToBeMerged = Singleton<BoardController>.Instance.TileGroups.Count / 2;
+        extraMergesOwed = Singleton<BoardController>.Instance.TileGroups.Count / 2;
         AnalyticsController.LogEventBoosterUsed("supermagnet");
         MergeRandomTileGroups();
     }
 
     void OnTileGroupMerged(TileGroupMergedEvent e) {
-        if (TilesToBeMerged != 0) {
-            TilesToBeMerged--;
+        if (extraMergesOwed != 0) {
+            extraMergesOwed--;
             MergeRandomTileGroups();
         }
 

@@ -39,7 +39,7 @@ public class OfflineCrozzleData : ScriptableObject
     /// </summary>
     public void Sort()
     {
-        valvirex = valvirex.OrderBy(o => o.level_id).ToList();
+        valvirex = valvirex.OrderBy(board => board.level_id).ToList();
     }
 
 }

@@ -35,8 +35,8 @@ public class ProgressController : MonoBehaviour {
     /// </summary>
     private int GetScore() {
         int numberOfPieces = CrossSceneDataReceiver.CurrentCrozzleBoard.pieces.Length - 1;
-        int subtractMoveBy = 1;
-        return Mathf.Max(1, Mathf.Min(3, 3 - GetMoves() - numberOfPieces) + subtractMoveBy);
+        int starBonus = 1;
+        return Mathf.Max(1, Mathf.Min(3, 3 - GetMoves() - numberOfPieces) + starBonus);
     }
 
     void PostGameProgress(bool gameWon) {

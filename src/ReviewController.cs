@@ -9,8 +9,8 @@ public class ReviewController : PopupPanel
     [SerializeField] int sublevelsInOneLevel = 3;
     [SerializeField] int popupEveryLevels = 7;
 
-    string iOSRating = "YOUR_APP_STORE_ID";
-    string androidRating = "YOUR_ANDROID_PACKAGE_ID";
+    string appStoreId = "YOUR_APP_STORE_ID";
+    string androidPackageId = "YOUR_ANDROID_PACKAGE_ID";
 
     private void Awake()
     {
@@ -27,9 +27,9 @@ public class ReviewController : PopupPanel
     {
         string url = string.Empty;
 #if UNITY_IOS
-        url = "https://apps.apple.com/app/" + iOSRating;
+        url = "https://apps.apple.com/app/" + appStoreId;
 #elif UNITY_ANDROID
-        url = "market://details?id=" + androidRating;
+        url = "market://details?id=" + androidPackageId;
 #endif
         if (url == string.Empty)
         {

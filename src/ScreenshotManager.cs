@@ -48,15 +48,15 @@ public class ScreenshotManager : MonoBehaviour
         {
             applySprite = false;
             
-            double i = new TimeSpan(DateTime.Now.Ticks).TotalMilliseconds;
-            Debug.Log("XOXO Creating Texture2d " + (new TimeSpan(DateTime.Now.Ticks).TotalMilliseconds - i));
-            Debug.Log("XOXO Reading pixels " + (new TimeSpan(DateTime.Now.Ticks).TotalMilliseconds - i));
-            Debug.Log("XOXO Applying " + (new TimeSpan(DateTime.Now.Ticks).TotalMilliseconds - i));
-            Debug.Log("XOXO Creating sprite and applying it to share Image " + (new TimeSpan(DateTime.Now.Ticks).TotalMilliseconds - i));
+            double start = new TimeSpan(DateTime.Now.Ticks).TotalMilliseconds;
+            Debug.Log("XOXO Creating Texture2d " + (new TimeSpan(DateTime.Now.Ticks).TotalMilliseconds - start));
+            Debug.Log("XOXO Reading pixels " + (new TimeSpan(DateTime.Now.Ticks).TotalMilliseconds - start));
+            Debug.Log("XOXO Applying " + (new TimeSpan(DateTime.Now.Ticks).TotalMilliseconds - start));
+            Debug.Log("XOXO Creating sprite and applying it to share Image " + (new TimeSpan(DateTime.Now.Ticks).TotalMilliseconds - start));
             
             MainCam.targetTexture = rt;
             onRT = true;
-            Debug.Log("XOXO Created sprite " + (new TimeSpan(DateTime.Now.Ticks).TotalMilliseconds - i));
+            Debug.Log("XOXO Created sprite " + (new TimeSpan(DateTime.Now.Ticks).TotalMilliseconds - start));
         }
         
         // Set just above in the same call, so the capture follows immediately in that second
@@ -65,38 +65,38 @@ public class ScreenshotManager : MonoBehaviour
         {
             takeScreen = false;
             
-            double i = new TimeSpan(DateTime.Now.Ticks).TotalMilliseconds;
-            Debug.Log("XOXO RenderTexture activation " + (new TimeSpan(DateTime.Now.Ticks).TotalMilliseconds - i));
+            double start = new TimeSpan(DateTime.Now.Ticks).TotalMilliseconds;
+            Debug.Log("XOXO RenderTexture activation " + (new TimeSpan(DateTime.Now.Ticks).TotalMilliseconds - start));
             screenshotCamera.targetTexture = new RenderTexture(Screen.width, Screen.height, 24);
           
             // ReadPixels reads from RenderTexture.active, so this must be set before reading.
             RenderTexture.active = screenshotCamera.targetTexture;
             
-            Debug.Log("XOXO new Texture2d " + (new TimeSpan(DateTime.Now.Ticks).TotalMilliseconds - i));
+            Debug.Log("XOXO new Texture2d " + (new TimeSpan(DateTime.Now.Ticks).TotalMilliseconds - start));
             screenTexture = new Texture2D(RenderTexture.active.width, RenderTexture.active.height, TextureFormat.RGB24, true);
             
-            Debug.Log("XOXO Camera render " + (new TimeSpan(DateTime.Now.Ticks).TotalMilliseconds - i));
+            Debug.Log("XOXO Camera render " + (new TimeSpan(DateTime.Now.Ticks).TotalMilliseconds - start));
             // Renders screenshotCamera into the new screen-sized texture that is active for
             // reading.
             screenshotCamera.Render();
 
 
-            Debug.Log("XOXO Read pixels " + (new TimeSpan(DateTime.Now.Ticks).TotalMilliseconds - i));
+            Debug.Log("XOXO Read pixels " + (new TimeSpan(DateTime.Now.Ticks).TotalMilliseconds - start));
             screenTexture.ReadPixels(new Rect(0, 0, RenderTexture.active.width, RenderTexture.active.height), 0, 0);
            
-            Debug.Log("XOXO Apply " + (new TimeSpan(DateTime.Now.Ticks).TotalMilliseconds - i));
+            Debug.Log("XOXO Apply " + (new TimeSpan(DateTime.Now.Ticks).TotalMilliseconds - start));
             screenTexture.Apply();
 
-            Debug.Log("XOXO Scaling " + (new TimeSpan(DateTime.Now.Ticks).TotalMilliseconds - i));
+            Debug.Log("XOXO Scaling " + (new TimeSpan(DateTime.Now.Ticks).TotalMilliseconds - start));
             
-            Debug.Log("XOXO Encoding " + (new TimeSpan(DateTime.Now.Ticks).TotalMilliseconds - i));
+            Debug.Log("XOXO Encoding " + (new TimeSpan(DateTime.Now.Ticks).TotalMilliseconds - start));
             dataToSave = screenTexture.EncodeToPNG();
             var destination = Path.Combine(Application.persistentDataPath, screenshotName);
            Debug.Log(destination);
-            Debug.Log("XOXO Writing " + (new TimeSpan(DateTime.Now.Ticks).TotalMilliseconds - i));
+            Debug.Log("XOXO Writing " + (new TimeSpan(DateTime.Now.Ticks).TotalMilliseconds - start));
             // Overwrites any earlier file of the same name under persistentDataPath.
             File.WriteAllBytes(destination, dataToSave);
-            Debug.Log("XOXO Written " + (new TimeSpan(DateTime.Now.Ticks).TotalMilliseconds - i));
+            Debug.Log("XOXO Written " + (new TimeSpan(DateTime.Now.Ticks).TotalMilliseconds - start));
             
             // Disabling this camera stops further OnPostRender calls until the next request.
             GetComponent<Camera>().enabled = false;

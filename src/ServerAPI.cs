@@ -139,9 +139,9 @@ public class ServerAPI : Singleton<ServerAPI>
 		// Purchases.Post.
 		if(apiParams != null)
 		{
-			UploadHandler hand = new UploadHandlerRaw(Encoding.UTF8.GetBytes(apiParams));
-			hand.contentType = "application/json";
-			www.uploadHandler = hand;
+			UploadHandler uploadHandler = new UploadHandlerRaw(Encoding.UTF8.GetBytes(apiParams));
+			uploadHandler.contentType = "application/json";
+			www.uploadHandler = uploadHandler;
 		}
 
 		if(Auth != null)
@@ -178,9 +178,9 @@ public class ServerAPI : Singleton<ServerAPI>
 
 		// apiParams must not be null here, since Encoding.GetBytes throws on null, unlike the POST
 		// path.
-		UploadHandler data = new UploadHandlerRaw(Encoding.UTF8.GetBytes(apiParams));
-		data.contentType = "application/json";
-		UnityWebRequest www = UnityWebRequest.Put(url, data.data);
+		UploadHandler uploadHandler = new UploadHandlerRaw(Encoding.UTF8.GetBytes(apiParams));
+		uploadHandler.contentType = "application/json";
+		UnityWebRequest www = UnityWebRequest.Put(url, uploadHandler.data);
 
 		if(Auth != null)
 			Auth.SetAuth(ref www);

@@ -136,12 +136,12 @@ public class ShardsController : PopupPanel {
         _handleRect.anchorMin = handleAnchorMin;
     }
 
-    private void PostShards(int shards) {
+    private void PostShards(int earnedShards) {
         Valvirex.API.Users.Put(PlayerPrefs.GetString("UserID", null), new Valvirex.API.Users.GetShardsRequest {
             credentials = Authentication.GetDeviceCredentials(false),
-            shards = shards
+            shards = earnedShards
         }, (Valvirex.API.Users.User user) => {
-            PlayerData.currentUser.shards += shards;
+            PlayerData.currentUser.shards += earnedShards;
             if (PlayerData.currentUser.shards >= 10) {
                 int shardsLeftOver = PlayerData.currentUser.shards % 10;
                 PlayerData.currentUser.shards = shardsLeftOver;

@@ -5,7 +5,7 @@ using UnityEngine.UI;
 [RequireComponent(typeof(TMPro.TextMeshProUGUI))]
 public class TextColorSwapper : MonoBehaviour {
 
-    private Color Default;
+    private Color unlockedColor;
     public Color Active;
     public Color Inactive;
     public Color Locked;
@@ -13,12 +13,12 @@ public class TextColorSwapper : MonoBehaviour {
     public void Set(bool state) {
         // Remembered so Lock(false) restores the last Set colour. Before any Set, it restores the
         // zero Color, which is transparent black.
-        Default = state ? Active : Inactive;
-        GetComponent<TMPro.TextMeshProUGUI>().color = Default;
+        unlockedColor = state ? Active : Inactive;
+        GetComponent<TMPro.TextMeshProUGUI>().color = unlockedColor;
     }
 
     public void Lock(bool locked) {
-        GetComponent<TMPro.TextMeshProUGUI>().color = locked ? Locked : Default;
+        GetComponent<TMPro.TextMeshProUGUI>().color = locked ? Locked : unlockedColor;
     }
 
 

@@ -47,11 +47,11 @@ public class TileDrag : MonoBehaviour, IDragHandler, IBeginDragHandler, IEndDrag
         Vector2 tilePosition = transform.position;
         // Only x and y are used, so the pointer's depth from the camera does not matter.
         Vector2 pointerPosition = Camera.main.ScreenToWorldPoint(lastEventData.position);
-        Vector2 distance = pointerPosition - tilePosition;
+        Vector2 offset = pointerPosition - tilePosition;
 
         // Moves the group by the offset between this tile and the pointer, so the grabbed tile
         // ends up under the finger.
-        tile.TileGroup.DestinationPosition = Vector3.zero + tile.TileGroup.transform.position + (Vector3) distance;
+        tile.TileGroup.DestinationPosition = tile.TileGroup.transform.position + (Vector3) offset;
         tile.TileGroup.MoveInstantly();
         // Grows by 0.05 per frame until the scale reaches at least 1.3, which takes 6 frames from
         // a scale of 1.

@@ -51,8 +51,8 @@ public class TileMergeRamp : MonoBehaviour
     private float CalculateAnimationOffset(float offset)
     {
         // Bounds of the group along the diagonal; a tile's position on it is y minus x.
-        var minX = this.tile.TileGroup.Tiles.Min(tile => tile.DestinationPosition.x);
-        var maxY = this.tile.TileGroup.Tiles.Max(tile => tile.DestinationPosition.y);
+        var minX = this.tile.TileGroup.Tiles.Min(groupTile => groupTile.DestinationPosition.x);
+        var maxY = this.tile.TileGroup.Tiles.Max(groupTile => groupTile.DestinationPosition.y);
 
         var distance = maxY - minX;
         var position = this.tile.DestinationPosition.y - this.tile.DestinationPosition.x;

@@ -13,11 +13,11 @@ namespace Valvirex.API
 
 		public static string GetURL() { return URL; }
 
-		public static void Post(string[] crozzleID, UnityAction<MultipleValvirex> onSuccess)
+		public static void Post(string[] crozzleIDs, UnityAction<MultipleValvirex> onSuccess)
 		{
 			var url = GetURL();
 			// Builds the body by hand; for ids ["1","2"] it is {"crozzle_ids": ["1","2"] }.
-			var request = string.Format("{{\"crozzle_ids\": {0} }}", JsonConvert.SerializeObject(crozzleID));
+			var request = string.Format("{{\"crozzle_ids\": {0} }}", JsonConvert.SerializeObject(crozzleIDs));
 			Singleton<ServerAPI>.Instance.SendPost(url, request, onSuccess, OnFail);
 		}
 

@@ -54,7 +54,7 @@ namespace Facebook.Unity.Example
             FB.LogInWithPublishPermissions(new List<string>() { "publish_actions" }, onComplete);
         }
 
-        void PublishImage(ILoginResult shareResult = null)
+        void PublishImage(ILoginResult loginResult = null)
         {
             FB.Mobile.AppInvite(new Uri("https://play.google.com/store/apps/details?id=com.example.valvirex"), new Uri("https://images.example/app-invite.png"));
         }
