@@ -38,9 +38,8 @@ public class DebugEnabler : MonoBehaviour
         if (initialized)
             return;
 
-        bool debugMode = Debug.isDebugBuild;
         initialized = true;
 
-        DebugMode = debugMode;
+        DebugMode = Debug.isDebugBuild;
     }
 }

@@ -96,7 +96,6 @@ public class FBConnectButton : MonoBehaviour
 
 	void SynchronizePlayer()
 	{
-		var id = userID;
 		var request = new Users.UsersRequest()
 		{
 			credentials = Authentication.GetDeviceCredentials(false)
@@ -104,7 +103,7 @@ public class FBConnectButton : MonoBehaviour
 
 		// The Put sends device credentials for the stored user; the Facebook id saved afterwards
 		// comes from the server when set, else from the current token.
-		Users.Put(id, request, (user) => {
+		Users.Put(userID, request, (user) => {
 			var facebookId = user.facebook_id;
 			if (string.IsNullOrEmpty(facebookId))
 			{
@@ -128,14 +127,14 @@ public class FBConnectButton : MonoBehaviour
 	/// </summary>
 	void StartNewSession()
 	{
-		var fbCredentials = new Users.UsersRequest
+		var sessionRequest = new Users.UsersRequest
 		{
 			credentials = new System.Collections.Generic.List<Users.Credential>()
 			{
 				new Users.Credential{type = "facebook", facebook_id = AccessToken.CurrentAccessToken.UserId, access_token = AccessToken.CurrentAccessToken.TokenString},
 			}
 		};
-		Sessions.Post(fbCredentials, (response) => {
+		Sessions.Post(sessionRequest, (response) => {
 			PlayerPrefs.DeleteAll();
 			userID = response.session.user.user_id;
 			token = response.session.token;

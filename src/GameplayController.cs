@@ -67,7 +67,7 @@ public class GameplayController : Singleton<GameplayController> {
     /// The first press raises the request event and opens a window of backRequestDuration seconds;
     /// a second press inside that window costs a life and returns to the map.
     /// </summary>
-    System.Collections.IEnumerator BackToMapCoroutine() {
+    IEnumerator BackToMapCoroutine() {
         if (!ExitConfirmation) {
             Singleton<EventManager>.Instance.Invoke(new BackToMapRequestedEvent());
             ExitConfirmation = true;

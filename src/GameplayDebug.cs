@@ -27,6 +27,6 @@ public class GameplayDebug : MonoBehaviour {
         CrossSceneDataReceiver.CurrentCrozzleBoard =
             Newtonsoft.Json.JsonConvert.DeserializeObject<CrozzleBoard>(debugCrozzleBoardJson);
         // A fixed level ID goes with the debug board so code that reads LevelID gets a value.
-        CrossSceneDataReceiver.LevelID = new LevelID(new int[]{1, 1, 1});
+        CrossSceneDataReceiver.LevelID = new LevelID(1, 1, 1);
     }
 }

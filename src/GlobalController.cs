@@ -104,9 +104,7 @@ public class GlobalController : Singleton<GlobalController>
 	public static Config LoadCachedConfig()
 	{
 
-		Config config = JsonConvert.DeserializeObject<Config>(PlayerPrefs.GetString("CachedConfig"));
-
-		return config;
+		return JsonConvert.DeserializeObject<Config>(PlayerPrefs.GetString("CachedConfig"));
 	}
 
 	public static Config SaveCachedConfig(Config config)
@@ -172,11 +170,7 @@ public class GlobalController : Singleton<GlobalController>
 
 	public static void SavePlayedCrozzle(CrozzleBoard crozzle)
 	{
-		List<CrozzleBoard> list = new List<CrozzleBoard>
-		{
-			crozzle
-		};
-		SaveCachedPlayedCrozzle(list);
+		SaveCachedPlayedCrozzle(new List<CrozzleBoard> { crozzle });
 	}
 
 	public static void SaveRecentCrozzle(CrozzleBoard crozzle)
@@ -261,9 +255,7 @@ public class GlobalController : Singleton<GlobalController>
 	public static Users.User LoadCachedUser()
 	{
 
-		Users.User user = JsonConvert.DeserializeObject<Users.User>(PlayerPrefs.GetString("CachedUser"));
-
-		return user;
+		return JsonConvert.DeserializeObject<Users.User>(PlayerPrefs.GetString("CachedUser"));
 
 	}
 
@@ -613,7 +605,7 @@ public class GlobalController : Singleton<GlobalController>
 		int activeBuildIndex = SceneManager.GetActiveScene().buildIndex;
 		// Build index 1 is treated as the top-level scene, so back quits there; index 0 does
 		// nothing.
-		if (activeBuildIndex - 1 == 0)
+		if (activeBuildIndex == 1)
 		{
 			Application.Quit();
 		}
@@ -916,7 +908,7 @@ public class GlobalController : Singleton<GlobalController>
 	{
 		// Starting from level 1-1-1, currentLevel is only ever raised to the highest level in
 		// progress, never lowered.
-		LevelID lastLevel = new LevelID(new[] { 1, 1, 1 });
+		LevelID lastLevel = new LevelID(1, 1, 1);
 
 		foreach (UserProgress.Game game in PlayerData.progress.games)
 		{

@@ -3,7 +3,7 @@ using System.Collections;
 using TMPro;
 
 public class IngameGemsController : Singleton<PointsController> {
-    private float usageDelay = 0.5f;
+    private float refreshDelay = 0.5f;
 
     public TextMeshProUGUI Gems;
 
@@ -28,8 +28,7 @@ public class IngameGemsController : Singleton<PointsController> {
     }
 
     private IEnumerator Refresh() {
-        yield return new WaitForSeconds(usageDelay);
-        string userGems = PlayerData.currentUser != null ? PlayerData.currentUser.gems.ToString() : "15";
-        Gems.text = userGems;
+        yield return new WaitForSeconds(refreshDelay);
+        Gems.text = PlayerData.currentUser != null ? PlayerData.currentUser.gems.ToString() : "15";
     }
 }

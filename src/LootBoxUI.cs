@@ -9,7 +9,7 @@ public class LootBoxUI : MonoBehaviour, IPointerClickHandler
 	public int level;
     public int sublevel;
     
-    [HeaderAttribute("LootBoxID")]
+    [Header("LootBoxID")]
     [SerializeField] string LootBoxID;
     [InspectorButton("OnInspectorButtonClicked")]
 	public bool Generate;
@@ -23,7 +23,7 @@ public class LootBoxUI : MonoBehaviour, IPointerClickHandler
         LootBoxID = "BOX-" + RandomString(20);
     }
 
-	public string getID
+	public string ID
 	{
 		get { return LootBoxID; }
 	}
@@ -64,55 +64,48 @@ public class LootBoxUI : MonoBehaviour, IPointerClickHandler
 
     private void SaveOpenedLootBox()
     {
-		string id = PlayerPrefs.GetString("UserID", null);
-        
+		string userId = PlayerPrefs.GetString("UserID", null);
+        Users.LootBoxRequest lootBoxRequest = new Users.LootBoxRequest()
         {
-            Users.LootBoxRequest lootBoxRequest = new Users.LootBoxRequest()
-            {
-                credentials = Authentication.GetDeviceCredentials(false),
-                opened_lootbox_id = LootBoxID
-            };
+            credentials = Authentication.GetDeviceCredentials(false),
+            opened_lootbox_id = LootBoxID
+        };
 
-            Users.Put(id, lootBoxRequest, user =>
+        Users.Put(userId, lootBoxRequest, user =>
+        {
+        },
+        (errorCode, param, errorMessage) =>
+        {
+            if(errorCode == 409)
             {
-                return;
-            },
-            (errorCode, param, errorMessage) =>
-            {
-                if(errorCode == 409)
-                {
-                    Debug.Log("Error saving opened_lootboc_id to backend");
-                }
-            });
-        }
+                Debug.Log("Error saving opened_lootboc_id to backend");
+            }
+        });
     }
 
-	public void GivePlayerGems(int input_gems)
+	public void GivePlayerGems(int amount)
     {
-		string id = PlayerPrefs.GetString("UserID", null);
+		string userId = PlayerPrefs.GetString("UserID", null);
+        Users.GetGemsRequest getGemsRequest = new Users.GetGemsRequest()
         {
-            Users.GetGemsRequest getGemsRequest = new Users.GetGemsRequest()
-            {
-                credentials = Authentication.GetDeviceCredentials(false),
-				gems = input_gems
-            };
+            credentials = Authentication.GetDeviceCredentials(false),
+            gems = amount
+        };
 
-            Users.Put(id, getGemsRequest, user =>
+        Users.Put(userId, getGemsRequest, user =>
+        {
+            PlayerData.currentUser.gems += amount;
+            // The box is saved as opened only once its gems are granted.
+            SaveOpenedLootBox();
+        },
+        (errorCode, param, errorMessage) =>
+        {
+            if(errorCode == 409)
             {
-                PlayerData.currentUser.gems += input_gems;
-                // The box is saved as opened only once its gems are granted.
-                SaveOpenedLootBox();
-                return;
-            },
-            (errorCode, param, errorMessage) =>
-            {
-                if(errorCode == 409)
-                {
-                    Debug.Log("Error getting gems from backend");
-                }
-                Used = false;
-            });
-        }
+                Debug.Log("Error getting gems from backend");
+            }
+            Used = false;
+        });
     }
 
     private string RandomString(int length) 

@@ -6,7 +6,6 @@ public class MapMover : MonoBehaviour
     public float Min;
     private float Max;
     public Camera cam;
-    Vector3 screenPos;
     private float deltaY;
     /// <summary>
     /// Keeps only the vertical drag delta, which Smooth then applies and decays.
@@ -50,7 +49,7 @@ public class MapMover : MonoBehaviour
     }
 
     public void Smooth() {
-        Vector3 point = screenPos = cam.WorldToScreenPoint(transform.position);
+        Vector3 point = cam.WorldToScreenPoint(transform.position);
         //ако го мърдаме ръчно деф. локация по игрека е малко
         //смаза плавното местене и като пусне потребителя минава мъничко още 
         //с тази локация която му трагва да смаже ефекта и места картата плавно на следващия фрейм 
@@ -60,9 +59,9 @@ public class MapMover : MonoBehaviour
         
         // The Lerp adds half of deltaY per frame, and the resulting world y is clamped to
         // Min..Max.
-        Vector3 a = cam.ScreenToWorldPoint(point);
-        a.y = Mathf.Clamp(a.y, Min, Max);
-        transform.position = a;
+        Vector3 worldPosition = cam.ScreenToWorldPoint(point);
+        worldPosition.y = Mathf.Clamp(worldPosition.y, Min, Max);
+        transform.position = worldPosition;
         if (deltaY != 0)
         {
             if (deltaY > .001f)
@@ -72,7 +71,7 @@ public class MapMover : MonoBehaviour
             }
             else if (deltaY < -.001f)
             {
-                deltaY += (-1f) * (deltaY / 15f);
+                deltaY -= deltaY / 15f;
             }
 
             // Values within 0.001 of zero snap to zero, which ends the glide.
@@ -82,9 +81,9 @@ public class MapMover : MonoBehaviour
             }
         }
     }
-    public void SetMin(float m)
+    public void SetMin(float min)
     {
-        Min = m;
+        Min = min;
     }
 
     [ContextMenu("SetCamSize")]

@@ -198,26 +198,23 @@ namespace Valvirex.API
         public static void OnFail(long errorCode, string param, string errorMessage)
         {
             var errorMsg = "Error";
-            if (errorCode >= 400 && errorCode <= 409)
+            switch (errorCode)
             {
-                switch (errorCode - 400)
-                {
-                    case 0:
-                        errorMsg = "Invalid/malformatted request";
-                        break;
-                    case 1:
-                        errorMsg = "Invalid credentials. This means the returned credentials failed to validate.";
-                        break;
-                    case 3:
-                        errorMsg = "Authentication failed, or trying to fetch another User than your own.";
-                        break;
-                    case 4:
-                        errorMsg = "User does not exist";
-                        break;
-                    case 9:
-                        errorMsg = "Conflict, a user with the given credentials already exist.";
-                        break;
-                }
+                case 400:
+                    errorMsg = "Invalid/malformatted request";
+                    break;
+                case 401:
+                    errorMsg = "Invalid credentials. This means the returned credentials failed to validate.";
+                    break;
+                case 403:
+                    errorMsg = "Authentication failed, or trying to fetch another User than your own.";
+                    break;
+                case 404:
+                    errorMsg = "User does not exist";
+                    break;
+                case 409:
+                    errorMsg = "Conflict, a user with the given credentials already exist.";
+                    break;
             }
 
             if (errorCode == 500)
